@@ -1,0 +1,28 @@
+using System.Collections.Generic;
+using FruitGarden;
+using Newtonsoft.Json;
+using UnityEngine;
+
+public class DataManager : Manager
+{
+
+    public Dictionary<string, ItemConfig> ItemConfigs;
+
+    // Use this for initialization
+    void Start()
+    {
+        Initialize();
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+
+    }
+
+    public void Initialize()
+    {
+        TextAsset textAsset1 = Resources.Load<TextAsset>("Config/ItemConfig");
+        ItemConfigs = JsonConvert.DeserializeObject<Dictionary<string, ItemConfig>>(textAsset1.text);
+    }
+}

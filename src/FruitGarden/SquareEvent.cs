@@ -1,0 +1,13 @@
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.Events;
+using DG.Tweening;
+
+
+namespace FruitGarden
+{
+    public class SquareEvent : UnityEvent<Square, int, CrashType>
+    {}
+
+
+}
