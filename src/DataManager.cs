@@ -9,7 +9,7 @@ public class DataManager : Manager
     public Dictionary<string, ItemConfig> ItemConfigs;
 
     // Use this for initialization
-    void Start()
+    void Awake()
     {
         Initialize();
     }
@@ -24,5 +24,6 @@ public class DataManager : Manager
     {
         TextAsset textAsset1 = Resources.Load<TextAsset>("Config/ItemConfig");
         ItemConfigs = JsonConvert.DeserializeObject<Dictionary<string, ItemConfig>>(textAsset1.text);
+        Data.Init(ItemConfigs);
     }
 }

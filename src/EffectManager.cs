@@ -532,6 +532,18 @@ public class EffectManager : Manager
     }
     
     
+    //弹出分数
+    public void PopText(string text, Vector3 point)
+    {
+        GameObject go = ObjPoolManager.Get("PopScore");
+        go.transform.position = point;
+        go.GetComponent<UnityEngine.UI.Text>().text = text;
+        go.transform.DOMove(point + Vector3.up * 0.5f, 0.6f).OnComplete(() =>
+        {
+            ObjPoolManager.Release("PopScore", go);
+        });
+    }
+
     public void DoBonus(Vector3 startPos, Vector3 endPos, Item item, System.Action<Item> callback)
     {
         GameObject fly = ObjPoolManager.Get(EffectName.COLORFUL_FLY);

@@ -108,6 +108,10 @@ public class SettingsPage : GamePage {
 	{
         base.Refresh();
 		RefreshFBObject ();
+		btn_sound.gameObject.SetActive (soundManager.CanPlaySoundEffect ());
+		btn_sound_mute.gameObject.SetActive (!soundManager.CanPlaySoundEffect ());
+		btn_music.gameObject.SetActive (soundManager.CanPlayBackSound ());
+		btn_music_mute.gameObject.SetActive (!soundManager.CanPlayBackSound ());
 	}
 
 	private void RefreshFBObject(bool isLogin){

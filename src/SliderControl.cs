@@ -27,6 +27,12 @@ public class SliderControl : MonoBehaviour {
     [SerializeField]
     private float speed=0.5f;
 
+    [SerializeField]
+    private int defaultIndex = 0;
+
+    [SerializeField]
+    private Button[] buttons = new Button[0];
+
     public RectTransform ContentTransform
     {
         get
@@ -80,6 +86,31 @@ public class SliderControl : MonoBehaviour {
         scrollRect = GetComponent<ScrollRect>();
         contentTransform = scrollRect.content;
         viewPointTransform = scrollRect.viewport;
+        for (int i = 0; i < buttons.Length; i++)
+        {
+            int index = i;
+            buttons[i].onClick.AddListener(() => ScrollToIndex(index, true));
+        }
+    }
+
+    public void ScrollToDefaultIndex()
+    {
+        ScrollToIndex(defaultIndex, false);
+    }
+
+    public void ScrollToIndex(int index, bool tween)
+    {
+        RectTransform page = contentTransform.GetChild(index) as RectTransform;
+        Vector2 goal = new Vector2(-page.anchoredPosition.x, contentTransform.anchoredPosition.y);
+        if (tween)
+        {
+            contentTransform.DOAnchorPos(goal, speed);
+        }
+        else
+        {
+            contentTransform.anchoredPosition = goal;
+        }
+        GlobalDelegate.OnHomeButtonSelect(index < buttons.Length ? buttons[index] : null, index);
     }
 
     public void Init(RectTransform content, RectTransform viewport, ScrollRect scrollrect)

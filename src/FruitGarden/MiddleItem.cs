@@ -104,7 +104,7 @@ namespace FruitGarden {
         }
 
         //播放交换动画
-        public virtual void SwitchTo(Square target, bool callOnComplete)
+        public virtual void SwitchTo(Square target, bool callOnComplete = false)
         {
             if(target == null)
             {
@@ -183,7 +183,7 @@ namespace FruitGarden {
             tipsTween.Pause();
         }
         //返回交换
-        public virtual void ReSwitchTo(Square target, bool callOnComplete)
+        public virtual void ReSwitchTo(Square target, bool callOnComplete = false)
         {
             if (target == null)
             {

@@ -834,7 +834,7 @@ namespace FruitGarden
 			}
 		}
 
-		public void OnInternalCrash(CrashType type, Item item = null, bool es = true)
+		public void OnInternalCrash(CrashType type = CrashType.MATCH, Item item = null, bool es = true)
 		{
 			int num = 0;
 			int currentCombo = LevelManager.Instance.gameData.currentCombo;

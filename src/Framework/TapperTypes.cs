@@ -1,0 +1,12 @@
+public enum MarkType
+{
+    Single,
+    SingleAndReset,
+    Repeat,
+    RepeatAndReset
+}
+
+public enum TapperEventType
+{
+    VideoTimes
+}

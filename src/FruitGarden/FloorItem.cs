@@ -1,0 +1,6 @@
+namespace FruitGarden
+{
+    public class FloorItem : BottomItem
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine.Events;
+
+namespace FruitGarden
+{
+    public class MiddleItemStateEvent : UnityEvent<MiddleItem>
+    {
+    }
+}

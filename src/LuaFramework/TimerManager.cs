@@ -1,0 +1,10 @@
+namespace LuaFramework
+{
+    public class TimerEvent
+    {
+    }
+
+    public class TimerManager : Manager
+    {
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine.UI;
+
+// The leaderboard's scroll view
+public class RefreshableScrollRect : ScrollRect
+{
+}

@@ -1,0 +1,6 @@
+public enum TaskType
+{
+    PassLevel,
+    DestroyItem,
+    PurchaseTime
+}

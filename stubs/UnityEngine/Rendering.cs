@@ -1,0 +1,152 @@
+// Stand-in for Unity's rendering, animation and sound components: they keep their values; Animation, ParticleSystem
+// and AudioSource report isPlaying for a placeholder clip length of game time after Play.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Renderer : Component
+    {
+        public bool enabled = true;
+        public int sortingOrder;
+    }
+
+    public class SpriteRenderer : Renderer
+    {
+        public Sprite sprite;
+        public Color color = Color.white;
+        public bool flipX;
+        public bool flipY;
+        public SpriteMaskInteraction maskInteraction;
+    }
+
+    public enum SpriteMaskInteraction
+    {
+        None,
+        VisibleInsideMask,
+        VisibleOutsideMask
+    }
+
+    public class SpriteMask : Renderer
+    {
+        public Sprite sprite;
+    }
+
+    public class LineRenderer : Renderer
+    {
+        [SerializeField]
+        private Vector3[] m_Positions = new Vector3[0];
+
+        public int positionCount
+        {
+            get { return m_Positions.Length; }
+            set { System.Array.Resize(ref m_Positions, value); }
+        }
+
+        public void SetPosition(int index, Vector3 position)
+        {
+            m_Positions[index] = position;
+        }
+    }
+
+    public class Animation : Behaviour
+    {
+        public const float ClipLength = 1f;
+        private float m_PlayingUntil = -1f;
+
+        public bool isPlaying
+        {
+            get { return Time.time < m_PlayingUntil; }
+        }
+
+        public bool Play()
+        {
+            m_PlayingUntil = Time.time + ClipLength;
+            return true;
+        }
+
+        public bool Play(string animation)
+        {
+            return Play();
+        }
+
+        public void Stop()
+        {
+            m_PlayingUntil = -1f;
+        }
+    }
+
+    public class Animator : Behaviour
+    {
+        private readonly Dictionary<string, bool> m_Bools = new Dictionary<string, bool>();
+
+        public bool isInitialized
+        {
+            get { return true; }
+        }
+
+        public void SetTrigger(string name)
+        {
+        }
+
+        public void SetBool(string name, bool value)
+        {
+            m_Bools[name] = value;
+        }
+
+        public bool GetBool(string name)
+        {
+            bool value;
+            return m_Bools.TryGetValue(name, out value) && value;
+        }
+    }
+
+    public class ParticleSystem : Component
+    {
+        public const float Duration = 1f;
+        private float m_PlayingUntil = -1f;
+
+        public bool isPlaying
+        {
+            get { return Time.time < m_PlayingUntil; }
+        }
+
+        public void Play()
+        {
+            m_PlayingUntil = Time.time + Duration;
+        }
+
+        public void Stop()
+        {
+            m_PlayingUntil = -1f;
+        }
+    }
+
+    public class AudioSource : Behaviour
+    {
+        public const float ClipLength = 1f;
+        public AudioClip clip;
+        public bool loop;
+        public float volume = 1f;
+        public bool mute;
+        private float m_PlayingUntil = -1f;
+
+        public bool isPlaying
+        {
+            get { return Time.time < m_PlayingUntil; }
+        }
+
+        public void Play()
+        {
+            m_PlayingUntil = loop ? float.MaxValue : Time.time + ClipLength;
+        }
+
+        public void Stop()
+        {
+            m_PlayingUntil = -1f;
+        }
+
+        public void PlayOneShot(AudioClip clip, float volumeScale = 1f)
+        {
+        }
+    }
+}
