@@ -13,22 +13,46 @@ namespace FruitGarden.Tests
         public readonly string Home = Path.Combine(Path.GetTempPath(), "fg-test-" + Guid.NewGuid().ToString("N"));
         public string Out = "", Err = "";
 
-        public Game(Dictionary<string, string> prefs = null)
+        string dir = AppContext.BaseDirectory;
+
+        // prefs: PlayerPrefs to start with ("s:" marks a string); levels: level files that replace the shipped ones.
+        public Game(Dictionary<string, string> prefs = null, Dictionary<int, string> levels = null)
         {
             Directory.CreateDirectory(PrefsDir);
+            if (levels != null)
+                dir = Install(levels);
             if (prefs != null)
                 File.WriteAllLines(Path.Combine(PrefsDir, "PlayerPrefs.txt"),
                     prefs.Select(p => p.Key + "\t" + (p.Value.StartsWith("s:") ? "s\t" + p.Value.Substring(2) : "i\t" + p.Value)));
+        }
+
+        // A copy of the player's folder (links) whose Resources/Levels holds the given level files.
+        string Install(Dictionary<int, string> levels)
+        {
+            var root = Path.Combine(Home, "player");
+            var res = Path.Combine(root, "Resources");
+            var lv = Path.Combine(res, "Levels");
+            Directory.CreateDirectory(lv);
+            foreach (var f in Directory.GetFiles(AppContext.BaseDirectory))
+                if (f.EndsWith("Player.dll")) File.Copy(f, Path.Combine(root, "Player.dll")); // the host resolves links to the app
+                else File.CreateSymbolicLink(Path.Combine(root, Path.GetFileName(f)), f);
+            foreach (var d in Directory.GetDirectories(Path.Combine(AppContext.BaseDirectory, "Resources")).Where(d => Path.GetFileName(d) != "Levels"))
+                Directory.CreateSymbolicLink(Path.Combine(res, Path.GetFileName(d)), d);
+            foreach (var f in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Resources", "Levels")))
+                File.Copy(f, Path.Combine(lv, Path.GetFileName(f)));
+            foreach (var l in levels)
+                File.WriteAllText(Path.Combine(lv, l.Key + ".json"), l.Value);
+            return root;
         }
 
         string PrefsDir => Path.Combine(Home, ".config/unity3d/PribeZa/FruitGarden");
 
         public string Run(params string[] commands)
         {
-            var psi = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Player.dll") + "\"")
+            var psi = new ProcessStartInfo("dotnet", "\"" + Path.Combine(dir, "Player.dll") + "\"")
             {
                 RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true,
-                WorkingDirectory = AppContext.BaseDirectory
+                WorkingDirectory = dir
             };
             psi.Environment["HOME"] = Home;
             using var p = Process.Start(psi);
