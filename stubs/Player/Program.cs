@@ -212,6 +212,10 @@ public static class Program
                 }
                 Vector3 p = t.position;
                 sb.Append(string.Format(CultureInfo.InvariantCulture, " @({0:F2}, {1:F2})", p.x, p.y));
+                if (Math.Abs(t.localScale.x - 1) > 0.005f)
+                {
+                    sb.Append(string.Format(CultureInfo.InvariantCulture, " scale={0:F2}", t.localScale.x));
+                }
             }
             else if (c.GetType().Name == "Slider" && c.GetType().Namespace == null)
             {
