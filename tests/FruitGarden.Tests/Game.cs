@@ -19,6 +19,7 @@ namespace FruitGarden.Tests
         public Game(Dictionary<string, string> prefs = null, Dictionary<int, string> levels = null)
         {
             Directory.CreateDirectory(PrefsDir);
+            AppDomain.CurrentDomain.ProcessExit += (s, e) => Directory.Delete(Home, true);
             if (levels != null)
                 dir = Install(levels);
             if (prefs != null)
