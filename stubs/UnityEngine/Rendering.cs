@@ -52,6 +52,8 @@ namespace UnityEngine
     {
         public const float ClipLength = 1f;
         private float m_PlayingUntil = -1f;
+        // what the view's clip turns on when it plays (a star's "show" image)
+        public GameObject[] shows;
 
         public bool isPlaying
         {
@@ -61,6 +63,10 @@ namespace UnityEngine
         public bool Play()
         {
             m_PlayingUntil = Time.time + ClipLength;
+            foreach (GameObject go in shows ?? new GameObject[0])
+            {
+                go.SetActive(true);
+            }
             return true;
         }
 
