@@ -58,10 +58,12 @@ namespace FruitGarden.Tests
             psi.Environment["HOME"] = Home;
             using var p = Process.Start(psi);
             var err = p.StandardError.ReadToEndAsync();
+            var output = p.StandardOutput.ReadToEndAsync();
             p.StandardInput.Write(string.Join("\n", commands) + "\nquit\n");
             p.StandardInput.Close();
-            Out = p.StandardOutput.ReadToEnd();
-            p.WaitForExit();
+            if (!p.WaitForExit(180000))
+                p.Kill(true); // a game that hangs fails its test instead of stalling the run
+            Out = output.Result;
             Err = err.Result;
             return Out;
         }
