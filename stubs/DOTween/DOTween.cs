@@ -11,13 +11,10 @@ namespace DG.Tweening
 
     public enum Ease
     {
-        Unset,
         Linear,
         InQuad,
         OutQuad,
-        InOutQuad,
         InQuart,
-        OutQuart,
         InBack,
         OutBack,
         InOutBack
@@ -40,7 +37,7 @@ namespace DG.Tweening
 
         public static Tweener To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration)
         {
-            return new TweenerCore<float>(getter, setter, endValue, duration, LerpFloat);
+            return new TweenerCore<float>(getter, setter, endValue, duration, (a, b, k) => k >= 1 ? b : a + (b - a) * k);
         }
 
         public static Tweener To(DOGetter<Vector2> getter, DOSetter<Vector2> setter, Vector2 endValue, float duration)
@@ -50,17 +47,7 @@ namespace DG.Tweening
 
         public static Tweener To(DOGetter<Vector3> getter, DOSetter<Vector3> setter, Vector3 endValue, float duration)
         {
-            return new TweenerCore<Vector3>(getter, setter, endValue, duration, LerpVector3);
-        }
-
-        internal static float LerpFloat(float a, float b, float k)
-        {
-            return k >= 1 ? b : a + (b - a) * k;
-        }
-
-        internal static Vector3 LerpVector3(Vector3 a, Vector3 b, float k)
-        {
-            return k >= 1 ? b : a + (b - a) * k;
+            return new TweenerCore<Vector3>(getter, setter, endValue, duration, (a, b, k) => k >= 1 ? b : a + (b - a) * k);
         }
 
         internal static void Register(Tween t)
@@ -88,7 +75,7 @@ namespace DG.Tweening
             float now = Time.time;
             foreach (Tween t in s_Tweens.ToArray())
             {
-                if (t.hasTarget && t.target == null)
+                if (t.targetGone)
                 {
                     t.killed = true;
                 }
@@ -148,13 +135,8 @@ namespace DG.Tweening
                     return t;
                 case Ease.InQuad:
                     return t * t;
-                case Ease.InOutQuad:
-                    return t < 0.5f ? 2 * t * t : -1 + (4 - 2 * t) * t;
                 case Ease.InQuart:
                     return t * t * t * t;
-                case Ease.OutQuart:
-                    t -= 1;
-                    return 1 - t * t * t * t;
                 case Ease.InBack:
                     return t * t * ((s + 1) * t - s);
                 case Ease.OutBack:
@@ -203,6 +185,12 @@ namespace DG.Tweening
             DOTween.Register(this);
         }
 
+        // The object it animates was destroyed
+        internal bool targetGone
+        {
+            get { return hasTarget && target == null; }
+        }
+
         internal abstract void Startup();
 
         // Sets the value for a time inside one loop (0..duration)
@@ -226,7 +214,7 @@ namespace DG.Tweening
             {
                 return;
             }
-            if (hasTarget && target == null)
+            if (targetGone)
             {
                 complete = killed = true;
                 return;
@@ -269,7 +257,7 @@ namespace DG.Tweening
     {
         internal override void Reset()
         {
-            if (started && !(hasTarget && target == null))
+            if (started && !targetGone)
             {
                 Render(0);
             }

@@ -5,6 +5,7 @@ using UnityEngine.UI;
 
 namespace DG.Tweening
 {
+    // Like DOTween, the settings and controls do nothing on a null tween (the game calls them on tweens it never made)
     public static class TweenSettingsExtensions
     {
         public static T SetEase<T>(this T t, Ease ease) where T : Tween
@@ -183,7 +184,7 @@ namespace DG.Tweening
         {
             return Target(new TweenerCore<Vector3>(() => target.localScale, x => target.localScale = x, punch, duration, (start, p, k) =>
             {
-                float swing = Mathf.Sin(k * Mathf.PI * vibrato);
+                float swing = System.MathF.Sin(k * System.MathF.PI * vibrato);
                 return start + p * ((swing < 0 ? swing * elasticity : swing) * (1 - k));
             }), target);
         }
@@ -203,9 +204,9 @@ namespace DG.Tweening
             return Target(DOTween.To(() => target.alpha, x => target.alpha = x, endValue, duration), target);
         }
 
-        public static Tweener DOAnchorPos(this RectTransform target, Vector2 endValue, float duration, bool snapping = false)
+        public static Tweener DOAnchorPos(this RectTransform target, Vector2 endValue, float duration)
         {
-            return Target(DOTween.To(() => target.anchoredPosition, x => target.anchoredPosition = Snap(x, snapping), endValue, duration), target);
+            return Target(DOTween.To(() => target.anchoredPosition, x => target.anchoredPosition = x, endValue, duration), target);
         }
 
         public static Tweener DOFillAmount(this Image target, float endValue, float duration)

@@ -79,7 +79,7 @@ public static class Program
             Console.WriteLine("no such object: " + arg);
             return;
         }
-        PointerEventData data = new PointerEventData(EventSystem.current) { position = target.transform.position };
+        PointerEventData data = new PointerEventData(EventSystem.current);
         data.pointerCurrentRaycast.gameObject = target;
         bool down = Send(target, data, ExecuteEvents.pointerDownHandler);
         bool up = Send(target, data, ExecuteEvents.pointerUpHandler);

@@ -7,15 +7,6 @@ namespace UnityEngine
         {
         }
 
-        public void Call(string methodName, params object[] args)
-        {
-        }
-
-        public T Call<T>(string methodName, params object[] args)
-        {
-            return default(T);
-        }
-
         public void CallStatic(string methodName, params object[] args)
         {
         }

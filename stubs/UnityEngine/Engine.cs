@@ -114,7 +114,13 @@ namespace UnityEngine
 
         private static bool Runs(Component c)
         {
-            return !c.destroyed && c.go.scene && c.go.activeInHierarchy && !(c is Behaviour b && !b.m_Enabled);
+            return !c.destroyed && c.go.scene && c.go.activeInHierarchy && Enabled(c);
+        }
+
+        // A component that is not a Behaviour is always enabled
+        private static bool Enabled(Component c)
+        {
+            return !(c is Behaviour b && !b.m_Enabled);
         }
 
         internal static bool PathMatches(GameObject g, string path)
@@ -215,19 +221,9 @@ namespace UnityEngine
                 {
                     return;
                 }
-                if (c.destroyed)
+                if (!c.destroyed)
                 {
-                    continue;
-                }
-                if (!c.awoken)
-                {
-                    c.awoken = true;
-                    Call(c, "Awake");
-                }
-                if (!c.enabledCalled && !(c is Behaviour b && !b.m_Enabled) && g.activeInHierarchy && !c.destroyed)
-                {
-                    c.enabledCalled = true;
-                    Call(c, "OnEnable");
+                    Wake(c);
                 }
             }
             foreach (Transform child in g.transform.children.ToArray())
@@ -243,12 +239,7 @@ namespace UnityEngine
         {
             foreach (Component c in g.components.ToArray())
             {
-                StopCoroutines(c, null);
-                if (c.enabledCalled)
-                {
-                    c.enabledCalled = false;
-                    Call(c, "OnDisable");
-                }
+                Disable(c);
             }
             foreach (Transform child in g.transform.children.ToArray())
             {
@@ -256,6 +247,31 @@ namespace UnityEngine
                 {
                     Deactivate(child.go);
                 }
+            }
+        }
+
+        // Awake once, then OnEnable if enabled (Awake may have switched the object off or destroyed the component)
+        private static void Wake(Component c)
+        {
+            if (!c.awoken)
+            {
+                c.awoken = true;
+                Call(c, "Awake");
+            }
+            if (!c.enabledCalled && Enabled(c) && c.go.activeInHierarchy && !c.destroyed)
+            {
+                c.enabledCalled = true;
+                Call(c, "OnEnable");
+            }
+        }
+
+        private static void Disable(Component c)
+        {
+            StopCoroutines(c, null);
+            if (c.enabledCalled)
+            {
+                c.enabledCalled = false;
+                Call(c, "OnDisable");
             }
         }
 
@@ -320,13 +336,7 @@ namespace UnityEngine
             g.components.Add(c);
             if (g.scene && g.activeInHierarchy)
             {
-                c.awoken = true;
-                Call(c, "Awake");
-                if (!(c is Behaviour b && !b.m_Enabled) && g.activeInHierarchy && !c.destroyed)
-                {
-                    c.enabledCalled = true;
-                    Call(c, "OnEnable");
-                }
+                Wake(c);
             }
             return c;
         }
@@ -662,12 +672,7 @@ namespace UnityEngine
 
         private static void DestroyComponent(Component c)
         {
-            StopCoroutines(c, null);
-            if (c.enabledCalled)
-            {
-                c.enabledCalled = false;
-                Call(c, "OnDisable");
-            }
+            Disable(c);
             if (c.awoken)
             {
                 Call(c, "OnDestroy");

@@ -38,7 +38,6 @@ namespace UnityEngine.EventSystems
     public class PointerEventData : BaseEventData
     {
         public RaycastResult pointerCurrentRaycast;
-        public Vector2 position;
 
         public PointerEventData(EventSystem eventSystem) : base(eventSystem)
         {
@@ -64,7 +63,6 @@ namespace UnityEngine.EventSystems
                 }
                 return s_Current;
             }
-            set { s_Current = value; }
         }
 
         // The player does its own hit test, so a raycast finds nothing more
@@ -75,8 +73,6 @@ namespace UnityEngine.EventSystems
 
     public enum EventTriggerType
     {
-        PointerEnter = 0,
-        PointerExit = 1,
         PointerDown = 2,
         PointerUp = 3,
         PointerClick = 4,

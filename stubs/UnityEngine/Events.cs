@@ -29,11 +29,6 @@ namespace UnityEngine.Events
         {
             get { return m_Calls.ToArray(); }
         }
-
-        public void RemoveAllListeners()
-        {
-            m_Calls.Clear();
-        }
     }
 
     public class UnityEvent : UnityEventBase

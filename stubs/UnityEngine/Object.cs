@@ -141,10 +141,6 @@ namespace UnityEngine
 
         public int layer { get; set; }
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name) : this(name, typeof(Transform))
         {
             Engine.MakeLive(this);

@@ -1,12 +1,9 @@
 // Stand-in for Unity's rendering, animation and sound components: they keep their values; Animation, ParticleSystem
 // and AudioSource report isPlaying for a placeholder clip length of game time after Play.
-using System.Collections.Generic;
-
 namespace UnityEngine
 {
     public class Renderer : Component
     {
-        public bool enabled = true;
         public int sortingOrder;
     }
 
@@ -22,8 +19,7 @@ namespace UnityEngine
     public enum SpriteMaskInteraction
     {
         None,
-        VisibleInsideMask,
-        VisibleOutsideMask
+        VisibleInsideMask
     }
 
     public class SpriteMask : Renderer
@@ -50,7 +46,7 @@ namespace UnityEngine
 
     public class Animation : Behaviour
     {
-        public const float ClipLength = 1f;
+        private const float ClipLength = 1f;
         private float m_PlayingUntil = -1f;
         // what the view's clip turns on when it plays (a star's "show" image)
         public GameObject[] shows;
@@ -70,11 +66,6 @@ namespace UnityEngine
             return true;
         }
 
-        public bool Play(string animation)
-        {
-            return Play();
-        }
-
         public void Stop()
         {
             m_PlayingUntil = -1f;
@@ -83,8 +74,6 @@ namespace UnityEngine
 
     public class Animator : Behaviour
     {
-        private readonly Dictionary<string, bool> m_Bools = new Dictionary<string, bool>();
-
         public bool isInitialized
         {
             get { return true; }
@@ -96,19 +85,12 @@ namespace UnityEngine
 
         public void SetBool(string name, bool value)
         {
-            m_Bools[name] = value;
-        }
-
-        public bool GetBool(string name)
-        {
-            bool value;
-            return m_Bools.TryGetValue(name, out value) && value;
         }
     }
 
     public class ParticleSystem : Component
     {
-        public const float Duration = 1f;
+        private const float Duration = 1f;
         private float m_PlayingUntil = -1f;
 
         public bool isPlaying
@@ -120,20 +102,14 @@ namespace UnityEngine
         {
             m_PlayingUntil = Time.time + Duration;
         }
-
-        public void Stop()
-        {
-            m_PlayingUntil = -1f;
-        }
     }
 
     public class AudioSource : Behaviour
     {
-        public const float ClipLength = 1f;
+        private const float ClipLength = 1f;
         public AudioClip clip;
         public bool loop;
         public float volume = 1f;
-        public bool mute;
         private float m_PlayingUntil = -1f;
 
         public bool isPlaying

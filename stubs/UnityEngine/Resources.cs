@@ -1,12 +1,10 @@
-// Stand-in for UnityEngine.Resources (prefab text files, text assets, placeholder art and sound) and the asset types
+// Stand-in for UnityEngine.Resources (prefab text files, text assets, placeholder sprites and sound) and the asset types
 // Sprite, Texture2D, TextAsset and AudioClip.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Reflection;
-using System.Text;
 
 namespace UnityEngine
 {
@@ -52,14 +50,9 @@ namespace UnityEngine
         {
             string file = Path.Combine(AppContext.BaseDirectory, "Resources", path);
             string name = path.Substring(path.LastIndexOf('/') + 1);
-            Object asset;
-            if ((type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type)) && File.Exists(file + ".prefab"))
+            if ((type == typeof(Object) || type == typeof(GameObject)) && File.Exists(file + ".prefab"))
             {
-                if (!cache.TryGetValue(path + ".prefab", out asset))
-                {
-                    asset = cache[path + ".prefab"] = LoadPrefab(file + ".prefab", path);
-                }
-                return typeof(Component).IsAssignableFrom(type) ? ((GameObject)asset).GetComponent(type) : asset;
+                return Cached(path + ".prefab", () => LoadPrefab(file + ".prefab", path));
             }
             if (type == typeof(Object) || type == typeof(TextAsset))
             {
@@ -67,26 +60,25 @@ namespace UnityEngine
                 {
                     if (File.Exists(file + ext))
                     {
-                        if (!cache.TryGetValue(path + ext, out asset))
-                        {
-                            asset = cache[path + ext] = new TextAsset(File.ReadAllText(file + ext)) { name = name };
-                        }
-                        return asset;
+                        return Cached(path + ext, () => new TextAsset(File.ReadAllText(file + ext)) { name = name });
                     }
                 }
             }
-            if (type == typeof(Sprite) || type == typeof(Texture2D) || type == typeof(AudioClip))
+            if (type == typeof(Sprite) || type == typeof(AudioClip))
             {
-                if (!cache.TryGetValue(type.Name + ":" + path, out asset))
-                {
-                    asset = type == typeof(Sprite) ? new Sprite(new Texture2D(1, 1) { name = name }, new Rect(0, 0, 1, 1))
-                        : type == typeof(Texture2D) ? new Texture2D(1, 1) : (Object)new AudioClip();
-                    asset.name = name;
-                    cache[type.Name + ":" + path] = asset;
-                }
-                return asset;
+                return Cached(type.Name + ":" + path, () => type == typeof(Sprite) ? new Sprite { name = name } : (Object)new AudioClip { name = name });
             }
             return null;
+        }
+
+        private static Object Cached(string key, Func<Object> make)
+        {
+            Object asset;
+            if (!cache.TryGetValue(key, out asset))
+            {
+                asset = cache[key] = make();
+            }
+            return asset;
         }
 
         // Prefab text: "<path>: <Component> <Component>(<field>=<value>, ...) [inactive]", one line per object, parents first.
@@ -103,23 +95,18 @@ namespace UnityEngine
                     continue;
                 }
                 int colon = line.IndexOf(':');
-                string path = (colon < 0 ? line : line.Substring(0, colon)).Trim();
-                string rest = colon < 0 ? "" : line.Substring(colon + 1);
+                string path = line.Substring(0, colon).Trim();
+                string rest = line.Substring(colon + 1);
                 GameObject go = new GameObject(path.Substring(path.LastIndexOf('/') + 1), typeof(RectTransform));
                 if (root == null)
                 {
                     root = go;
-                    byPath[""] = byPath["."] = go;
+                    byPath[""] = go;
                 }
                 else
                 {
                     int slash = path.LastIndexOf('/');
-                    GameObject parent;
-                    if (!byPath.TryGetValue(slash < 0 ? "" : path.Substring(0, slash), out parent))
-                    {
-                        Debug.LogError(assetPath + ".prefab: no parent for " + path);
-                        parent = root;
-                    }
+                    GameObject parent = byPath[slash < 0 ? "" : path.Substring(0, slash)];
                     go.transform.m_Parent = parent.transform;
                     parent.transform.children.Add(go.transform);
                 }
@@ -252,18 +239,9 @@ namespace UnityEngine
                 componentTypes = new Dictionary<string, Type>();
                 foreach (Assembly asm in AppDomain.CurrentDomain.GetAssemblies())
                 {
-                    Type[] types;
-                    try
+                    foreach (Type x in asm.GetTypes())
                     {
-                        types = asm.GetTypes();
-                    }
-                    catch (ReflectionTypeLoadException e)
-                    {
-                        types = e.Types;
-                    }
-                    foreach (Type x in types)
-                    {
-                        if (x == null || x.IsAbstract || !typeof(Component).IsAssignableFrom(x))
+                        if (x.IsAbstract || !typeof(Component).IsAssignableFrom(x))
                         {
                             continue;
                         }
@@ -322,54 +300,41 @@ namespace UnityEngine
         private static object Convert(string raw, Type t, Dictionary<string, GameObject> byPath)
         {
             raw = raw.Trim();
-            Type elem = t.IsArray ? t.GetElementType()
-                : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? t.GetGenericArguments()[0] : null;
-            if (elem != null)
+            if (t.IsArray)
             {
-                string inner = raw.StartsWith("[") ? raw.Substring(1, raw.Length - 2) : raw;
+                string inner = raw.Substring(1, raw.Length - 2);
                 List<object> items = new List<object>();
                 for (int i = 0; inner.Trim().Length > 0 && i <= inner.Length;)
                 {
                     int end = Scan(inner, i, ';');
-                    items.Add(Convert(inner.Substring(i, end - i), elem, byPath));
+                    items.Add(Convert(inner.Substring(i, end - i), t.GetElementType(), byPath));
                     i = end + 1;
                 }
-                IList list = t.IsArray ? (IList)Array.CreateInstance(elem, items.Count) : (IList)Activator.CreateInstance(t);
+                Array array = Array.CreateInstance(t.GetElementType(), items.Count);
                 for (int i = 0; i < items.Count; i++)
                 {
-                    if (t.IsArray)
-                    {
-                        list[i] = items[i];
-                    }
-                    else
-                    {
-                        list.Add(items[i]);
-                    }
+                    array.SetValue(items[i], i);
                 }
-                return list;
+                return array;
             }
             if (raw.StartsWith("\""))
             {
-                raw = System.Text.RegularExpressions.Regex.Unescape(raw.Substring(1, raw.Length - 2));
-                if (t == typeof(string) || t == typeof(object))
-                {
-                    return raw;
-                }
+                return System.Text.RegularExpressions.Regex.Unescape(raw.Substring(1, raw.Length - 2));
             }
-            else if (raw.StartsWith("@"))
+            if (raw.StartsWith("@"))
             {
                 GameObject g = byPath[raw.Substring(1)];
-                if (t == typeof(GameObject) || t == typeof(Object))
+                if (t == typeof(GameObject))
                 {
                     return g;
                 }
                 return typeof(Transform).IsAssignableFrom(t) ? g.transform : g.GetComponent(t);
             }
-            else if (raw.StartsWith("sprite:"))
+            if (raw.StartsWith("sprite:"))
             {
                 return Load(raw.Substring(7), typeof(Sprite));
             }
-            if (t == typeof(string) || t == typeof(object))
+            if (t == typeof(string))
             {
                 return raw;
             }
@@ -380,10 +345,6 @@ namespace UnityEngine
             if (t.IsEnum)
             {
                 return Enum.Parse(t, raw, true);
-            }
-            if (typeof(Object).IsAssignableFrom(t))
-            {
-                return Load(raw, t);
             }
             if (t.IsPrimitive)
             {
@@ -397,10 +358,6 @@ namespace UnityEngine
             if (t == typeof(Vector3))
             {
                 return new Vector3(n[0], n[1], n.Length > 2 ? n[2] : 0);
-            }
-            if (t == typeof(Color))
-            {
-                return new Color(n[0], n[1], n[2], n.Length > 3 ? n[3] : 1);
             }
             throw new NotSupportedException("no text form for " + t.Name);
         }
@@ -431,14 +388,6 @@ namespace UnityEngine
 
         public int height { get; private set; }
 
-        public void SetPixel(int x, int y, Color color)
-        {
-            if (x >= 0 && y >= 0 && x < width && y < height)
-            {
-                m_Pixels[y * width + x] = color;
-            }
-        }
-
         public void SetPixels(Color[] colors)
         {
             Array.Copy(colors, m_Pixels, Math.Min(colors.Length, m_Pixels.Length));
@@ -451,27 +400,17 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        internal Sprite(Texture2D texture, Rect rect)
+        internal Sprite()
         {
-            this.texture = texture;
-            this.rect = rect;
         }
-
-        public Texture2D texture { get; private set; }
-
-        public Rect rect { get; private set; }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
         {
-            return new Sprite(texture, rect) { name = texture.name };
+            return new Sprite { name = texture.name };
         }
     }
 
     public class AudioClip : Object
     {
-        public float length
-        {
-            get { return 1f; }
-        }
     }
 }

@@ -11,18 +11,16 @@ namespace UnityEngine
     {
         private static readonly Dictionary<string, string[]> data = new Dictionary<string, string[]>();
         private static string loadedFrom;
-        private static DateTime loadedAt;
 
         private static Dictionary<string, string[]> Data
         {
             get
             {
                 string file = Path.Combine(Application.persistentDataPath, "PlayerPrefs.txt");
-                DateTime stamp = File.Exists(file) ? File.GetLastWriteTimeUtc(file) : DateTime.MinValue;
-                if (file != loadedFrom || stamp != loadedAt)
+                if (file != loadedFrom)
                 {
                     data.Clear();
-                    if (stamp != DateTime.MinValue)
+                    if (File.Exists(file))
                     {
                         foreach (string line in File.ReadAllLines(file))
                         {
@@ -34,7 +32,6 @@ namespace UnityEngine
                         }
                     }
                     loadedFrom = file;
-                    loadedAt = stamp;
                 }
                 return data;
             }
@@ -52,7 +49,6 @@ namespace UnityEngine
             }
             Directory.CreateDirectory(Application.persistentDataPath);
             File.WriteAllText(loadedFrom, sb.ToString());
-            loadedAt = File.GetLastWriteTimeUtc(loadedFrom);
         }
 
         public static int GetInt(string key, int defaultValue = 0)

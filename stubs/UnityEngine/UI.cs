@@ -18,9 +18,7 @@ namespace UnityEngine.UI
         public enum Transition
         {
             None,
-            ColorTint,
-            SpriteSwap,
-            Animation
+            ColorTint
         }
 
         public bool interactable = true;
@@ -108,9 +106,9 @@ namespace UnityEngine.UI
 
     public class GridLayoutGroup : MonoBehaviour
     {
-        public enum Corner { UpperLeft, UpperRight, LowerLeft, LowerRight }
-        public enum Axis { Horizontal, Vertical }
-        public enum Constraint { Flexible, FixedColumnCount, FixedRowCount }
+        public enum Corner { UpperLeft }
+        public enum Axis { Horizontal }
+        public enum Constraint { Flexible, FixedColumnCount }
 
         public Vector2 cellSize = new Vector2(100, 100);
         public Corner startCorner;

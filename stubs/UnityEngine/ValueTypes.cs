@@ -152,34 +152,6 @@ namespace UnityEngine
             return Euler(euler.x, euler.y, euler.z);
         }
 
-        public Vector3 eulerAngles
-        {
-            get
-            {
-                float m12 = 2 * (y * z - w * x);
-                float ex, ey, ez;
-                if (MathF.Abs(m12) > 0.99999f)
-                {
-                    ex = m12 > 0 ? -90 : 90;
-                    ey = MathF.Atan2(-2 * (x * z - w * y), 1 - 2 * (y * y + z * z)) * Mathf.Rad2Deg;
-                    ez = 0;
-                }
-                else
-                {
-                    ex = MathF.Asin(-m12) * Mathf.Rad2Deg;
-                    ey = MathF.Atan2(2 * (x * z + w * y), 1 - 2 * (x * x + y * y)) * Mathf.Rad2Deg;
-                    ez = MathF.Atan2(2 * (x * y + w * z), 1 - 2 * (x * x + z * z)) * Mathf.Rad2Deg;
-                }
-                return new Vector3(Wrap(ex), Wrap(ey), Wrap(ez));
-            }
-        }
-
-        private static float Wrap(float angle)
-        {
-            angle %= 360;
-            return angle < 0 ? angle + 360 : angle;
-        }
-
         public static Quaternion operator *(Quaternion a, Quaternion b)
         {
             return new Quaternion(
@@ -217,10 +189,6 @@ namespace UnityEngine
             this.a = a;
         }
 
-        public Color(float r, float g, float b) : this(r, g, b, 1f)
-        {
-        }
-
         public static Color white { get { return new Color(1, 1, 1, 1); } }
     }
 
@@ -245,9 +213,7 @@ namespace UnityEngine
 
     public static class Mathf
     {
-        public const float PI = MathF.PI;
         public const float Deg2Rad = MathF.PI / 180f;
-        public const float Rad2Deg = 180f / MathF.PI;
 
         public static float Clamp(float value, float min, float max)
         {
@@ -278,21 +244,11 @@ namespace UnityEngine
         {
             return MathF.Pow(f, p);
         }
-
-        public static float Sin(float f)
-        {
-            return MathF.Sin(f);
-        }
     }
 
     public static class Random
     {
-        private static System.Random s_Random = new System.Random();
-
-        public static void InitState(int seed)
-        {
-            s_Random = new System.Random(seed);
-        }
+        private static readonly System.Random s_Random = new System.Random();
 
         // max exclusive
         public static int Range(int min, int max)
@@ -309,11 +265,8 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None = 0,
-        Return = 13,
         Escape = 27,
         Space = 32,
-        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
         A = 97,
         D = 100,
         Q = 113,
@@ -321,28 +274,21 @@ namespace UnityEngine
 
     public enum TextAnchor
     {
-        UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight
+        UpperLeft, MiddleCenter
     }
 
     public struct LayerMask
     {
         private int m_Mask;
 
-        public int value { get { return m_Mask; } set { m_Mask = value; } }
-
-        public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
         public static implicit operator LayerMask(int intVal) { LayerMask m; m.m_Mask = intVal; return m; }
 
-        // The project's layers: Unity's built-in ones and the game's own
+        // The layers the game asks for: Unity's Default and the project's own
         public static int NameToLayer(string layerName)
         {
             switch (layerName)
             {
                 case "Default": return 0;
-                case "TransparentFX": return 1;
-                case "Ignore Raycast": return 2;
-                case "Water": return 4;
-                case "UI": return 5;
                 case "Square": return 8;
                 case "Guide": return 9;
                 default: return -1;
