@@ -7,11 +7,8 @@ public class AnimEventListener : MonoBehaviour
 {
     public enum AnimComponentType
     {
-        ANIMATION,
-        ANIMATOR
+        ANIMATION
     }
-
-    private AnimComponentType animType = AnimComponentType.ANIMATION;
 
     public static AnimEventListener Get(GameObject go)
     {
@@ -23,9 +20,9 @@ public class AnimEventListener : MonoBehaviour
         return listener;
     }
 
+    //只有 Animation 组件
     public void SetAnimType(AnimComponentType type)
     {
-        animType = type;
     }
 
     public void AddEvent(string clipName, float time, Action callback)
@@ -35,11 +32,7 @@ public class AnimEventListener : MonoBehaviour
 
     private IEnumerator WaitEvent(float time, Action callback)
     {
-        Animation anim = null;
-        if (animType == AnimComponentType.ANIMATION)
-        {
-            anim = GetComponent<Animation>();
-        }
+        Animation anim = GetComponent<Animation>();
         if (anim != null && !anim.isPlaying)
         {
             anim.Play();

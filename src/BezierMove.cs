@@ -7,10 +7,8 @@ public class BezierMove : MonoBehaviour
     public float delay;
 
     private Vector2 m_From;
-    private Vector2 m_Control;
     private Vector2 m_To;
     private float m_Duration;
-    private int m_Id;
     private Action m_Callback;
     private float m_Time;
     private bool m_Moving = false;
@@ -19,9 +17,7 @@ public class BezierMove : MonoBehaviour
     {
         m_From = from;
         m_To = to;
-        m_Control = new Vector2(from.x, to.y);
         m_Duration = duration;
-        m_Id = id;
         m_Callback = callback;
     }
 
@@ -47,7 +43,8 @@ public class BezierMove : MonoBehaviour
         float a = (1 - t) * (1 - t);
         float b = 2 * (1 - t) * t;
         float c = t * t;
-        SetPosition(new Vector2(a * m_From.x + b * m_Control.x + c * m_To.x, a * m_From.y + b * m_Control.y + c * m_To.y));
+        Vector2 control = new Vector2(m_From.x, m_To.y);
+        SetPosition(new Vector2(a * m_From.x + b * control.x + c * m_To.x, a * m_From.y + b * control.y + c * m_To.y));
         if (t >= 1)
         {
             m_Moving = false;

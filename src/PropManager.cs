@@ -38,7 +38,7 @@ public class PropManager
         {
             return false;
         }
-        PlayerPrefs.SetInt(type + "count", count - 1);
+        InitScript.AddProp(type, -1);
         AppFacade.Instance.SendMessageCommand("PropCountChange", type);
         return true;
     }

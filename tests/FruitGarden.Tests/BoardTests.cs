@@ -13,7 +13,6 @@ namespace FruitGarden.Tests
     // Each test plays level 1 from a small file with fixed colours, so every board it reads is known.
     public class BoardTests
     {
-        static readonly string[] Start = { "wait 2", "click Button-Play", "wait 2", "click GiftPage/Frame/buttons/Button-Play", "wait 6" };
         const string Items = "show ObjsRoot/CellMask/Items";
         const string Targets = "show GamePlayPage/ScoreBoard/Collect";
 
@@ -40,13 +39,10 @@ namespace FruitGarden.Tests
         }
 
         // Plays level 1 of the given board: start, then the commands; returns the output split into the blocks `show` printed.
-        static List<string> Play(string level, params string[] commands)
+        static string[] Play(string level, params string[] commands)
         {
             var g = new Game(levels: new Dictionary<int, string> { { 1, level } });
-            var blocks = new List<string>();
-            foreach (var line in g.Run(Start.Concat(commands).ToArray()).Split('\n').Where(l => l.Length > 0))
-                if (line[0] != ' ') blocks.Add(line + "\n");
-                else blocks[^1] += line + "\n";
+            var blocks = Game.Shows(g.Run(Game.Start.Concat(commands).ToArray()));
             Assert.Empty(g.Errors);
             return blocks;
         }
@@ -81,7 +77,7 @@ namespace FruitGarden.Tests
             {
                 var text = File.ReadAllText(file);
                 var g = new Game(levels: new Dictionary<int, string> { { 1, text } });
-                var o = g.Run(Start.Append("show ObjsRoot").ToArray());
+                var o = g.Run(Game.Start.Append("show ObjsRoot").ToArray());
                 Assert.Empty(g.Errors);
                 var squares = Regex.Matches(o, @"bg sprite:\S+ (@\(.*\))").Select(m => m.Groups[1].Value).ToList();
                 var items = Regex.Matches(Regex.Match(o, @"\n    Items\n(      .*\n)*").Value, @"^      \S+ sprite:\S+ (@\(.*?\))", RegexOptions.Multiline).Select(m => m.Groups[1].Value).ToList();

@@ -15,6 +15,9 @@ namespace FruitGarden.Tests
 
         string dir = AppContext.BaseDirectory;
 
+        // From the start screen into level 1: Play opens its gift page (the first play), whose Play deals the board.
+        public static readonly string[] Start = { "wait 2", "click Button-Play", "wait 2", "click GiftPage/Frame/buttons/Button-Play", "wait 6" };
+
         // prefs: PlayerPrefs to start with ("s:" marks a string); levels: level files that replace the shipped ones.
         public Game(Dictionary<string, string> prefs = null, Dictionary<int, string> levels = null)
         {
@@ -77,6 +80,17 @@ namespace FruitGarden.Tests
         }
 
         public int Pref(string key, int def = 0) => Prefs().TryGetValue(key, out var v) ? int.Parse(v) : def;
+
+        // The output of each `show` (and each "no such object") in order: a block starts at an unindented line.
+        // trim: the lines of a block without their indent.
+        public static string[] Shows(string output, bool trim = false)
+        {
+            var blocks = new List<string>();
+            foreach (var line in output.Split('\n').Where(l => l.Length > 0))
+                if (line[0] != ' ') blocks.Add(line + "\n");
+                else blocks[^1] += (trim ? line.Trim() : line) + "\n";
+            return blocks.ToArray();
+        }
 
         // The errors the game printed (exceptions and Debug.LogError), for "without an error".
         public string[] Errors => Err.Split('\n').Where(l => Regex.IsMatch(l, "Exception|Error")).ToArray();

@@ -25,18 +25,8 @@ namespace FruitGarden.Tests
         static readonly string[] Hub = { "wait 3", "click Button-Play", "wait 1" };
         static readonly string[] Map = Hub.Concat(new[] { "click Chapter1", "wait 1" }).ToArray();
 
-        // The output of each `show` (and each "no such object") in order, one trimmed line per object:
-        // a block starts at an unindented line.
-        static string[] Shows(string o)
-        {
-            var blocks = new List<string>();
-            foreach (var line in o.Split('\n').Where(l => l.Length > 0))
-                if (line[0] != ' ') blocks.Add(line + "\n");
-                else blocks[^1] += line.Trim() + "\n";
-            return blocks.ToArray();
-        }
-
-        static string[] Run(Game g, string[] start, params string[] more) => Shows(g.Run(start.Concat(more).ToArray()));
+        // The output of each `show` in order, one trimmed line per object.
+        static string[] Run(Game g, string[] start, params string[] more) => Game.Shows(g.Run(start.Concat(more).ToArray()), true);
 
         [Fact]
         public void HubShowsCoinsAndStarsScrollsToTheShopAndOpensTheLevelMap()
@@ -115,12 +105,16 @@ namespace FruitGarden.Tests
         {
             var g = Player(5, 40, "/STAR_REWARDS_HAS_GET/0:0", "1");
             var s = Run(g, Map, "click Button-box", "wait 1", "click Button-claim", "wait 2", "show GetPropPage/RewardRoot",
-                "click GetPropPage/trigger", "wait 1", "click Button-box", "wait 1", "click Button-claim", "wait 2", "show Button-box");
+                "click GetPropPage/trigger", "wait 1", "click Button-box", "wait 1", "click Button-claim", "wait 2", "show GetPropPage/RewardRoot",
+                "click GetPropPage/trigger", "wait 1", "show GetPropPage", "show Button-box");
             Assert.Contains("Icon sprite:coin\nnum sprite:reward_num\nText \"300\"", s[0]);
             Assert.Equal(400, g.Pref("/COINS/"));
             foreach (var p in new[] { "HAMMER", "CROSS", "COLORFUL" })
                 Assert.Equal(2, g.Pref(p + "count"));
-            Assert.Contains("Button-box sprite:btn_box [Button off]", s[1]);
+            foreach (var p in new[] { "hammer", "cross", "colorful" })
+                Assert.Contains("Icon sprite:" + p + "\nnum sprite:reward_num\nText \"2\"", s[1]);
+            Assert.StartsWith("no such object: GetPropPage", s[2]);
+            Assert.Contains("Button-box sprite:btn_box [Button off]", s[3]);
         }
 
         [Fact]
@@ -132,7 +126,7 @@ namespace FruitGarden.Tests
             Assert.Contains("Text \"20/20\"\nclaim sprite:btn_claim [Button]", s[0]);
             Assert.Contains("Text \"24/40\"\nclaim sprite:btn_claim [Button off]", s[1]);
             Assert.Contains("Text \"500/500\"\nclaim sprite:btn_claim [Button]", s[2]);
-            Assert.Contains("Text \"40\"", s[3]);
+            Assert.Contains("CoinsRoot\ncoins sprite:coin\nText \"40\"", s[3]);
             Assert.Contains("complete", s[4]);
             Assert.DoesNotContain("claim", s[4]);
             Assert.Contains("Text \"140\"", s[5]);

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
 using Xunit;
 
 namespace FruitGarden.Tests
@@ -9,21 +8,11 @@ namespace FruitGarden.Tests
     {
         static Game Returning() => new Game(new Dictionary<string, string> { { "/FIRST_LAUNCH/", "1" }, { "/FIRST_PLAY/", "1" }, { "/COINS/", "300" } });
 
-        // The output of each `show` in order (a block starts at an unindented line).
-        static string[] Shows(string o)
-        {
-            var blocks = new List<string>();
-            foreach (var line in o.Split('\n').Where(l => l.Length > 0))
-                if (line[0] != ' ') blocks.Add(line + "\n");
-                else blocks[^1] += line + "\n";
-            return blocks.ToArray();
-        }
-
         [Fact]
         public void HubSettingsLevelMapStarRewardsAndGiftOpenWithTheirButtonsAndTexts()
         {
             var g = Returning();
-            var s = Shows(g.Run("wait 2", "click Button-Play", "wait 1", "show UIRoot/Canvas",
+            var s = Game.Shows(g.Run("wait 2", "click Button-Play", "wait 1", "show UIRoot/Canvas",
                 "click Button-settings", "wait 1", "show SettingsPage", "click Button-Restart", "wait 1",
                 "click Chapter1", "wait 1", "show UIRoot/Canvas",
                 "click Button-box", "wait 1", "show StarsRewardsPage", "click StarsRewardsPage/Frame/Button-close", "wait 1",
@@ -55,7 +44,7 @@ namespace FruitGarden.Tests
         public void BackKeyLeavesTheLevelMapForTheHubThenTheHubForTheStartScreen()
         {
             var g = Returning();
-            var s = Shows(g.Run("wait 2", "click Button-Play", "wait 1", "click Chapter1", "wait 1",
+            var s = Game.Shows(g.Run("wait 2", "click Button-Play", "wait 1", "click Chapter1", "wait 1",
                 "key Escape", "wait 1", "show UIRoot/Canvas", "key Escape", "wait 1", "show UIRoot/Canvas"));
             Assert.Contains("GameMainPage", s[0]);
             Assert.DoesNotContain("SmallLevelPage", s[0]);

@@ -12,7 +12,6 @@ namespace FruitGarden.Tests
         // No line of three; swap A (row 0, columns 2 and 3) lines up three fruits of colour 0 in row 0,
         // swap B (row 4, columns 2 and 3) three of colour 1 in row 4. Neither touches the other rows.
         const string Board = "0 0 1 0 2/1 2 3 1 3/2 3 1 2 1/3 1 2 3 2/1 1 3 1 3";
-        static readonly string[] Start = { "wait 2", "click Button-Play", "wait 2", "click GiftPage/Frame/buttons/Button-Play", "wait 6" };
         static readonly string[] SwapA = { "click -0.01,1.13", "click 0.51,1.13", "wait 5" };
         static readonly string[] SwapB = { "click -0.01,-0.92", "click 0.51,-0.92", "wait 5" };
 
@@ -50,12 +49,9 @@ namespace FruitGarden.Tests
 
         static string[] Run(Game g, params object[] parts)
         {
-            var blocks = new List<string>();
-            foreach (var line in g.Run(Cmds(parts)).Split('\n').Where(l => l.Length > 0))
-                if (line[0] != ' ') blocks.Add(line + "\n");
-                else blocks[^1] += line + "\n";
+            var blocks = Game.Shows(g.Run(Cmds(parts)));
             Assert.Empty(g.Errors);
-            return blocks.ToArray();
+            return blocks;
         }
 
         static int Count(string s, string what) => Regex.Matches(s, Regex.Escape(what)).Count;
@@ -66,7 +62,7 @@ namespace FruitGarden.Tests
             // swap A matches (0,0)..(0,2): a stone below (0,1), oil over (1,2), a lock on (0,0), a floor under (0,1)
             var g = Play(Level(Board.Replace("1 2 3 1 3/2", "1 3:0:3 3 1 3/2"), 10, Target(0, 50),
                 cover: "6:0:1 . . . ./. . 5:0:2 . ./. . . . ./. . . . ./. . . . .", bottom: ". 9:0:2 . . ./. . . . ./. . . . ./. . . . ./. . . . .", more: Gens));
-            var s = Run(g, Start, "show CellMask", SwapA, "show CellMask");
+            var s = Run(g, Game.Start, "show CellMask", SwapA, "show CellMask");
             foreach (var t in new[] { "Obstacle_1 sprite:obstacle_3", "oil sprite:oil_2", "Floor sprite:floor_2", "lock sprite:lock_1" })
                 Assert.Contains(t, s[0]);
             foreach (var t in new[] { "Obstacle_1 sprite:obstacle_2", "oil sprite:oil_1", "Floor sprite:floor_1", "MatchItem sprite:fruit_0 @(-1.03, 1.13)" })
@@ -79,7 +75,7 @@ namespace FruitGarden.Tests
         {
             // a virus at (4,4), out of reach of both swaps
             var g = Play(Level(Board.Substring(0, Board.Length - 1) + "10:0:1", 10, Target(0, 50), more: Gens));
-            var s = Run(g, Start, "show CellMask", SwapA, SwapB, "show CellMask");
+            var s = Run(g, Game.Start, "show CellMask", SwapA, SwapB, "show CellMask");
             Assert.Equal(1, Count(s[0], "Virus sprite:virus"));
             Assert.Equal(2, Count(s[1], "Virus sprite:virus"));
         }
@@ -88,7 +84,7 @@ namespace FruitGarden.Tests
         public void TheCountdownItemEndsTheGameAtZeroAndBuyingMovesAddsFiveToIt()
         {
             var g = Play(Level(Board.Substring(0, Board.Length - 1) + "17:3:2", 10, Target(0, 50), more: Gens));
-            var s = Run(g, Start, "show remain", SwapA, "show remain", SwapB, "show UIRoot/Canvas", "click Button-Buy", "wait 3", "show remain");
+            var s = Run(g, Game.Start, "show remain", SwapA, "show remain", SwapB, "show UIRoot/Canvas", "click Button-Buy", "wait 3", "show remain");
             Assert.Contains("remain_2", s[0]);
             Assert.Contains("remain_1", s[1]);
             Assert.Contains("OutOfLimitPage", s[2]);
@@ -101,7 +97,7 @@ namespace FruitGarden.Tests
         {
             var g = Play(Level(Board.Replace("/3 1 2 3 2/", "/11:0:1 1 2 3 2/"), 10, Target(11, 1),
                 more: ",\"exitList\":[{\"row\":4,\"col\":0}]"));
-            var s = Run(g, Start, "show Collect_1", SwapB, "show CellMask", "wait 20", "show UIRoot/Canvas");
+            var s = Run(g, Game.Start, "show Collect_1", SwapB, "show CellMask", "wait 20", "show UIRoot/Canvas");
             Assert.Contains("@(-1.03, -0.41)", s[0]);
             Assert.DoesNotContain("Collect_1", s[1]);
             Assert.Contains("GameWinPage", s[2]);
@@ -113,7 +109,7 @@ namespace FruitGarden.Tests
             // column 4 has no square in row 2: a door leads from (1,4) to (3,4); the swap clears (3,2)..(3,4)
             var g = Play(Level("0 0 1 0 2/1 2 3 1 11:0:1/2 3 1 2 #/3 1 2 3 3/1 2 3 1 2", 10, Target(0, 50),
                 more: Gens + ",\"doorList\":[{\"beginRow\":1,\"beginCol\":4,\"endRow\":3,\"endCol\":4}]"));
-            var s = Run(g, Start, "show Collect_1", "click -0.01,-0.41", "click -0.01,-0.92", "wait 5", "show Collect_1");
+            var s = Run(g, Game.Start, "show Collect_1", "click -0.01,-0.41", "click -0.01,-0.92", "wait 5", "show Collect_1");
             Assert.Contains("@(1.02, 0.62)", s[0]);
             Assert.Contains("@(1.02, -0.41)", s[1]);
         }
@@ -122,7 +118,7 @@ namespace FruitGarden.Tests
         public void WinningTurnsMovesLeftIntoBonusShowsStarsAndScoreSavesThemAndNextStartsLevelTwo()
         {
             var g = Play(Level(Board, 3, Target(0, 3)), level2: Level(Board, 3, Target(0, 3), level: 2));
-            var s = Run(g, Start, SwapA, "wait 20", "show Move", "show GameWinPage", "click Button-next", "wait 3", "show UIRoot/Canvas");
+            var s = Run(g, Game.Start, SwapA, "wait 20", "show Move", "show GameWinPage", "click Button-next", "wait 3", "show UIRoot/Canvas");
             Assert.Contains("MoveText \"0\"", s[0]);
             Assert.Equal(2, Count(s[1], "show sprite:star"));
             int score = int.Parse(Regex.Match(s[1], "ScoreText \"(\\d+)\"").Groups[1].Value);
@@ -138,7 +134,7 @@ namespace FruitGarden.Tests
         public void RetryOnTheWinPagePlaysTheLevelAgainAndCloseGoesToTheLevelMap()
         {
             var g = Play(Level(Board, 3, Target(0, 3)));
-            var s = Run(g, Start, SwapA, "wait 20", "click Button-retry", "wait 3", "show UIRoot/Canvas",
+            var s = Run(g, Game.Start, SwapA, "wait 20", "click Button-retry", "wait 3", "show UIRoot/Canvas",
                 "click GiftPage/Frame/buttons/Button-Play", "wait 6", "show Move", SwapA, "wait 20", "click Button-close", "wait 3", "show UIRoot/Canvas");
             Assert.Contains("GiftPage", s[0]);
             Assert.Contains("LevelText \"1\"", s[0]);
@@ -152,7 +148,7 @@ namespace FruitGarden.Tests
         public void OutOfMovesBuyingFiveMovesCosts90CoinsAndPlayGoesOn()
         {
             var g = Play(Level(Board, 1, Target(0, 50), more: Gens));
-            var s = Run(g, Start, SwapA, "wait 3", "show OutOfLimitPage", "click Button-Buy", "wait 3", "show UIRoot/Canvas", SwapB, "show Move");
+            var s = Run(g, Game.Start, SwapA, "wait 3", "show OutOfLimitPage", "click Button-Buy", "wait 3", "show UIRoot/Canvas", SwapB, "show Move");
             Assert.Contains("Button-Buy sprite:btn_buy [Button]\n        Text \"90\"", s[0]);
             Assert.Contains("Button-coin sprite:btn_coins [Button]\n      Text \"300\"", s[0]);
             Assert.DoesNotContain("OutOfLimitPage", s[1]);
@@ -165,7 +161,7 @@ namespace FruitGarden.Tests
         public void OutOfMovesWithTooFewCoinsBuyOpensTheCoinShopAndSpendsNothing()
         {
             var g = Play(Level(Board, 1, Target(0, 50)), new Dictionary<string, string> { { "/FIRST_LAUNCH/", "1" }, { "/COINS/", "50" } });
-            var s = Run(g, Start, SwapA, "wait 3", "click Button-Buy", "wait 2", "show UIRoot/Canvas");
+            var s = Run(g, Game.Start, SwapA, "wait 3", "click Button-Buy", "wait 2", "show UIRoot/Canvas");
             Assert.Contains("IAPPage", s[0]);
             Assert.Contains("MoveText \"0\"", s[0]);
             Assert.Equal(50, g.Pref("/COINS/"));
@@ -176,7 +172,7 @@ namespace FruitGarden.Tests
         {
             var g = Play(Level(Board, 1, Target(0, 50)));
             var close = new[] { "wait 3", "click OutOfLimitPage/Frame/Button-close", "wait 3" };
-            var s = Run(g, Start, SwapA, close, "show GameFailedPage", "click Button-retry", "wait 3", "show UIRoot/Canvas",
+            var s = Run(g, Game.Start, SwapA, close, "show GameFailedPage", "click Button-retry", "wait 3", "show UIRoot/Canvas",
                 "click GiftPage/Frame/buttons/Button-Play", "wait 6", "show ScoreBoard", "show CellMask", SwapA, close, "click Button-back", "wait 3", "show UIRoot/Canvas");
             Assert.Contains("Title \"Level Failed\"", s[0]);
             Assert.Contains("LevelText \"1\"", s[0]);
@@ -193,7 +189,7 @@ namespace FruitGarden.Tests
         public void PauseStopsPlayUntilContinueAndSwitchesSoundAndMusic()
         {
             var g = Play(Level(Board, 10, Target(0, 50)));
-            var s = Run(g, Start, "click Button-Pause", "wait 1", "show GamePausePage", SwapA, "show Move",
+            var s = Run(g, Game.Start, "click Button-Pause", "wait 1", "show GamePausePage", SwapA, "show Move",
                 "click Button-Sound", "click Button-Music", "show GamePausePage", "click Button-Restart", "wait 2", "show UIRoot/Canvas",
                 SwapA, "show Move", "key Escape", "wait 1", "show UIRoot/Canvas", "click Button-Music-mute", "key Escape", "wait 2", "show UIRoot/Canvas");
             foreach (var t in new[] { "Title \"Paused\"", "Button-Restart", "Button-Retry", "Button-Menu", "Button-Sound sprite", "Button-Music sprite" })
@@ -214,7 +210,7 @@ namespace FruitGarden.Tests
         public void PauseRetryRestartsTheLevelAndMenuGoesToTheLevelMap()
         {
             var g = Play(Level(Board, 10, Target(0, 50)));
-            var s = Run(g, Start, SwapA, "key Escape", "wait 1", "click Button-Retry", "wait 3", "show UIRoot/Canvas",
+            var s = Run(g, Game.Start, SwapA, "key Escape", "wait 1", "click Button-Retry", "wait 3", "show UIRoot/Canvas",
                 "click GiftPage/Frame/buttons/Button-Play", "wait 6", "show Move", "key Escape", "wait 1", "click Button-Menu", "wait 3", "show UIRoot/Canvas");
             Assert.Contains("GiftPage", s[0]);
             Assert.DoesNotContain("GamePlayPage", s[0]);

@@ -106,31 +106,6 @@ namespace FruitGarden.Tests
         }
 
         [Fact]
-        public void GetPropPageShowsStarRewardsAndClosesOnATap()
-        {
-            var stars = Enumerable.Range(1, 40).SelectMany(l => new[] { "/START_COUNT/" + l, "3" }).ToArray();
-            var g = new Game(Prefs(100, 0, stars.Concat(new[] { "/STAR_REWARDS_HAS_GET/0:0", "1", "/STAR_REWARDS_HAS_GET/0:1", "1" }).ToArray()));
-            var o = g.Run("wait 2", "click Button-Play", "wait 2", "click GiftPage/Frame/Button-Close", "wait 2",
-                "click Button-box", "wait 1", "click Button-claim", "wait 1", "show GetPropPage", "click GetPropPage/trigger", "wait 1", "show GetPropPage");
-            foreach (var prop in new[] { "hammer", "cross", "colorful" })
-                Assert.Matches("Icon sprite:" + prop + "\n\\s+num sprite:reward_num\n\\s+Text \"2\"", o);
-            Assert.EndsWith("no such object: GetPropPage\n", o);
-            Assert.Equal(2, g.Pref("HAMMERcount"));
-            Assert.Equal(5, g.Pref("CROSScount"));
-        }
-
-        [Fact]
-        public void GetPropPageShowsTheCoinsOfATask()
-        {
-            var g = new Game(Prefs(100, 0, "/FIRST_PLAY/", "1", "/CURRENT_LEVEL/", "21"));
-            var o = g.Run("wait 2", "click Button-Play", "wait 2", "click Button-Task", "wait 2", "click TaskItem0/claim", "wait 1",
-                "show GetPropPage", "click GetPropPage/trigger", "wait 1", "show Canvas");
-            Assert.Matches("CoinsRoot\n\\s+coins sprite:coin\n\\s+Text \"40\"", o);
-            Assert.DoesNotContain("GetPropPage", o.Substring(o.IndexOf("Canvas")));
-            Assert.Equal("140", Text(o.Substring(o.IndexOf("Canvas")), "Button-coins"));
-        }
-
-        [Fact]
         public void TheNewcomerPackBuysNothingAndClosesAndAdsStay()
         {
             // shown after a failed level past 15, seven times in ten: a fresh player tries until it comes

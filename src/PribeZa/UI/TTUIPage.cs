@@ -36,7 +36,6 @@ namespace PribeZa.UI
         private string m_Name;
         private UIType m_Type;
         private UIMode m_Mode;
-        private UICollider m_Collider;
 
         public GameObject gameObject;
         public Transform transform;
@@ -45,7 +44,6 @@ namespace PribeZa.UI
         {
             m_Type = type;
             m_Mode = mode;
-            m_Collider = collider;
             m_Name = GetType().Name;
         }
 
