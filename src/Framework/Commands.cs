@@ -1,12 +1,12 @@
 using DG.Tweening;
 using UnityEngine;
 
-// "StartGame" (int level): the gift page shows the level's targets; its Play starts the level
+// "StartGame" (int level): the gift page shows the level's targets (at most the last level there is); its Play starts the level
 public class StartGameCommand : ICommand
 {
     public void Execute(IMessage message)
     {
-        int level = (int)message.Body;
+        int level = System.Math.Min((int)message.Body, InitScript.GetMaxLevel());
         InitScript.SetFirstPlay();
         PribeZa.UI.TTUIPage.ShowPage<PribeZa.UI.GiftPage>();
         AppFacade.Instance.SendMessageCommand(TinyMessageType.READY_START_GAME, level);

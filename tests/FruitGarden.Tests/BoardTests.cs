@@ -73,12 +73,20 @@ namespace FruitGarden.Tests
         [Fact]
         public void EveryLevelFileBuildsItsBoardWithItsItemsOnTheSquares()
         {
-            foreach (var file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Resources", "Levels"), "*.json"))
+            // A player past the last level starts each level from the map, reads its board and goes back through the pause menu;
+            // level 4's guide holds the pause button, so it comes last.
+            var dir = Path.Combine(AppContext.BaseDirectory, "Resources", "Levels");
+            var order = Enumerable.Range(1, Directory.GetFiles(dir, "*.json").Length).OrderBy(n => n == 4).ToArray();
+            var g = new Game(new Dictionary<string, string> { { "/FIRST_LAUNCH/", "1" }, { "/FIRST_PLAY/", "1" }, { "/CURRENT_LEVEL/", "41" } });
+            var boards = Game.Shows(g.Run(new[] { "wait 3", "click Button-Play", "wait 1", "click Chapter1", "wait 1" }.Concat(order.SelectMany(n => new[]
+                { "click Level" + n + "/level", "wait 1", "click GiftPage/Frame/buttons/Button-Play", "wait 7", "show ObjsRoot", "click Button-Pause", "wait 1", "click Button-Menu", "wait 1" }))
+                .SkipLast(4).ToArray()));
+            Assert.Empty(g.Errors);
+            Assert.Equal(order.Length, boards.Length);
+            for (int i = 0; i < order.Length; i++)
             {
-                var text = File.ReadAllText(file);
-                var g = new Game(levels: new Dictionary<int, string> { { 1, text } });
-                var o = g.Run(Game.Start.Append("show ObjsRoot").ToArray());
-                Assert.Empty(g.Errors);
+                var text = File.ReadAllText(Path.Combine(dir, order[i] + ".json"));
+                var o = boards[i];
                 var squares = Regex.Matches(o, @"bg sprite:\S+ (@\(.*\))").Select(m => m.Groups[1].Value).ToList();
                 var items = Regex.Matches(Regex.Match(o, @"\n    Items\n(      .*\n)*").Value, @"^      \S+ sprite:\S+ (@\(.*?\))", RegexOptions.Multiline).Select(m => m.Groups[1].Value).ToList();
                 var d = JsonDocument.Parse(text).RootElement;

@@ -35,7 +35,7 @@ namespace FruitGarden.Tests
             var s = Run(g, Hub, "show GameMainPage/TopBarPage", "show Chapter2", "click TopBarPage/Frame/Button-coins", "wait 1",
                 "show GameMainPage/BottomBar", "click Button-Home", "wait 1", "click Chapter1", "wait 1", "show UIRoot/Canvas");
             Assert.Contains("Button-coins sprite:btn_coins [Button]\nText \"100\"", s[0]);
-            Assert.Contains("Text \"5/", s[0]);
+            Assert.Contains("Text \"5/120\"", s[0]);
             Assert.Contains("[Button off]", s[1]);
             Assert.Contains("lock", s[1]);
             Assert.Contains("Button-Shop sprite:tab_shop [Button]\nname \"Shop\"", s[2]);
@@ -49,7 +49,7 @@ namespace FruitGarden.Tests
         {
             var g = Player(5, 0, "/START_COUNT/2", "2");
             var s = Run(g, Map, "show Content/Level2", "show Content/Level6", "click Level6/level", "wait 1", "show UIRoot/Canvas",
-                "click Level2/level", "wait 2", "show GiftPage/Frame/tittle", "show SmallLevelPage");
+                "click Level5/level", "wait 2", "show GiftPage/Frame", "show SmallLevelPage");
             Assert.Contains("number \"2\"", s[0]);
             Assert.Equal(2, s[0].Split("show sprite:star").Length - 1);
             Assert.Contains("number \"6\"", s[1]);
@@ -57,8 +57,20 @@ namespace FruitGarden.Tests
             Assert.Contains("level sprite:level [Button off]", s[1]);
             Assert.Contains("SmallLevelPage", s[2]);
             Assert.DoesNotContain("GiftPage", s[2]);
-            Assert.Contains("LevelText \"2\"", s[3]);
+            Assert.Contains("Button-stars sprite:btn_stars\nText \"2/120\"", s[2]);
+            Assert.Contains("LevelText \"5\"", s[3]);
+            Assert.Contains("target(Clone) sprite:fruit_0\nText \"15\"", s[3]); // level 5's own targets
             Assert.StartsWith("no such object", s[4]);
+        }
+
+        [Fact]
+        public void PastTheLastLevelChapterTwoOpensAndItsFirstLevelPlaysTheLastLevel()
+        {
+            var g = Player(41);
+            var s = Run(g, Hub, "show Chapter2", "click Chapter2", "wait 1", "click Level1/level", "wait 2", "show GiftPage/Frame/tittle");
+            Assert.Contains("Chapter2 sprite:chapter2 [Button]", s[0]);
+            Assert.Contains("LevelText \"40\"", s[1]);
+            Assert.Empty(g.Errors);
         }
 
         [Fact]

@@ -131,6 +131,14 @@ namespace FruitGarden.Tests
         }
 
         [Fact]
+        public void TheFirstWinOfLevelSevenAsksForARatingOnNext()
+        {
+            var g = Play(Level(Board, 3, Target(0, 3), level: 7));
+            var s = Run(g, Game.Start, SwapA, "wait 20", "click Button-next", "wait 3", "show UIRoot/Canvas");
+            Assert.Contains("Title \"Enjoying Fruit Garden?\"", s[0]);
+        }
+
+        [Fact]
         public void RetryOnTheWinPagePlaysTheLevelAgainAndCloseGoesToTheLevelMap()
         {
             var g = Play(Level(Board, 3, Target(0, 3)));
