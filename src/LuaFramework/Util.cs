@@ -71,8 +71,6 @@ namespace LuaFramework
             {
                 return false;
             }
-            InitScript.AddNewcomerPackageShowTimes();
-            InitScript.SetNewcomerPackageShowTicks(DateTime.Now.AddDays(1).Ticks);
             return true;
         }
     }

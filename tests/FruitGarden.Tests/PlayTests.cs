@@ -191,6 +191,8 @@ namespace FruitGarden.Tests
             Assert.Equal(25, Count(s[3], "MatchItem"));
             Assert.Contains("SmallLevelPage", s[4]);
             Assert.DoesNotContain("GameFailedPage", s[4]);
+            Assert.False(g.Prefs().ContainsKey("/TOTAL_NEWCOMER_PACKAGE_SHOW_TIMES/")); // no pack below level 16: no show counted
+            Assert.False(g.Prefs().ContainsKey("/NEXT_NEWCOMER_PACKAGE_SHOW_TICKS/"));
         }
 
         [Fact]

@@ -106,17 +106,21 @@ namespace FruitGarden.Tests
         }
 
         [Fact]
-        public void TheNewcomerPackBuysNothingAndClosesAndAdsStay()
+        public void TheNewcomerPackBuysNothingClosesAndWaitsADayAndAdsStay()
         {
             // shown after a failed level past 15, seven times in ten: a fresh player tries until it comes
             Game g = null;
             string o = "";
-            for (int i = 0; i < 12 && !o.Contains("Newcomer pack"); i++)
+            for (int i = 0; i < 12 && !Game.Shows(o).FirstOrDefault("").Contains("Newcomer pack"); i++) // the first loss shows it
             {
-                g = new Game(Prefs(300, 3), Level(16, 1));
+                var levels = Level(16, 1);
+                levels[16] = levels[1]; // Retry starts level 16 itself
+                g = new Game(Prefs(300, 3), levels);
                 o = g.Run(Play(At(4, 0), At(4, 1), "wait 6", "click OutOfLimitPage/Frame/Button-close", "wait 3", "show NewComerPackagePage",
                     "click NewComerPackagePage/Frame/Buttons/Button-buy", "wait 2", "show NewComerPackagePage/Frame/Title",
-                    "click NewComerPackagePage/Frame/Buttons/Button-close", "wait 2", "show Canvas"));
+                    "click NewComerPackagePage/Frame/Buttons/Button-close", "wait 2", "show Canvas",
+                    "click Button-retry", "wait 3", "click GiftPage/Frame/buttons/Button-Play", "wait 8", At(4, 0), At(4, 1), "wait 6",
+                    "click OutOfLimitPage/Frame/Button-close", "wait 3", "show Canvas"));
             }
             Assert.Contains("Newcomer pack", o);
             Assert.Equal("300", Text(o, "Button-coin"));
@@ -124,6 +128,11 @@ namespace FruitGarden.Tests
             var after = o.Substring(o.IndexOf("Canvas"));
             Assert.DoesNotContain("NewComerPackagePage", after);
             Assert.Contains("Level Failed", after);
+            var again = o.Substring(o.LastIndexOf("\nCanvas")); // the same day a second loss shows no pack
+            Assert.DoesNotContain("NewComerPackagePage", again);
+            Assert.Contains("Level Failed", again);
+            Assert.Equal(1, g.Pref("/TOTAL_NEWCOMER_PACKAGE_SHOW_TIMES/"));
+            Assert.True(long.Parse(g.Prefs()["/NEXT_NEWCOMER_PACKAGE_SHOW_TICKS/"]) > System.DateTime.Now.AddHours(23).Ticks);
             Assert.Equal(300, g.Pref("/COINS/"));
             Assert.False(g.Prefs().ContainsKey("/NEWCOMER_PACKAGE_BUYED/"));
             Assert.False(g.Prefs().ContainsKey("/REMOVE_ADS/"));

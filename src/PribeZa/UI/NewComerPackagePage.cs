@@ -56,6 +56,8 @@ public class NewComerPackagePage : GamePage {
 	public override void Active()
 	{
 		base.Active ();
+		InitScript.AddNewcomerPackageShowTimes();
+		InitScript.SetNewcomerPackageShowTicks(System.DateTime.Now.AddDays(1).Ticks);
 	}
 
 	public override void Hide()
