@@ -878,6 +878,10 @@ public class AI : MonoBehaviour {
                 swi3.MiddleItem.SwitchWithSquare(Match1);
                 swi4.MiddleItem.SwitchWithSquare(Match2);
                 swi2.MiddleItem.SwitchWithSquare(moveThis);
+                allSquares.Remove(moveHere);
+                allSquares.Remove(moveThis);
+                allSquares.Remove(Match1);
+                allSquares.Remove(Match2);
 
                 RandomSwitch(allSquares);
 

@@ -388,9 +388,9 @@ public class EffectManager : Manager
             {
                 ObjPoolManager.Release(EffectName.SAME_02, same02list[j]);
             }
+            LevelManager.Instance.SetTweenFlag(false);
             if (callback != null)
             {
-                LevelManager.Instance.SetTweenFlag(false);
                 AppFacade.Instance.GetManager<LuaFramework.SoundManager>("SoundManager").Play("Sounds/sound_clear_egg", Vector3.zero, 1, true);
                 callback();
                 soundMgr.Play("Sounds/sound_create", Vector3.one, 1, true);

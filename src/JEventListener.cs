@@ -27,7 +27,7 @@ public class JEventListener : UnityEngine.EventSystems.EventTrigger
         for (int i = 0; i < result.Count; i++)
         {
             GameObject go = result[i].gameObject;
-            if(go != current)
+            if(go != current && go != gameObject)
             {
                 ExecuteEvents.Execute(go, eventData, functor);
             }

@@ -194,7 +194,7 @@ namespace FruitGarden
             }
             string name = Data.ItemDatas[id].name;
             Item m = itemObj.GetComponent<Item>();
-            if(m == m.square.MiddleItem)
+            if(m != null && m.square != null && m == m.square.MiddleItem)
             {
                 Debug.Log("oh no");
             }
@@ -255,7 +255,7 @@ namespace FruitGarden
             }
             if (prefabMap.TryGetValue(id, out GameObject itemPrefab))
             {
-                MatchItem matchItem = itemPrefab.GetComponent<MatchItem>();
+                MatchItem matchItem = GameObject.Instantiate(itemPrefab).GetComponent<MatchItem>();
              
                 matchItem.color = color;
                 matchItem.kinds = kind;

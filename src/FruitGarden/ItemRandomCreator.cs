@@ -106,7 +106,7 @@ namespace FruitGarden
             {
                 average = Mathf.FloorToInt(remain / (float)colorLimit);
             }
-            int mod = remain % colorLimit;
+            int mod = remain % (last > 0 ? last : colorLimit);
             for (int i = 0; i < colorLimit; i++)
             {
                 if (colorFlag.Contains(i))
@@ -120,9 +120,14 @@ namespace FruitGarden
             }
             if (mod > 0)
             {
-                for (int i = 0; i < colorLimit; i++)
+                for (int i = 0; i < colorLimit && mod > 0; i++)
                 {
+                    if (colorFlag.Contains(i))
+                    {
+                        continue;
+                    }
                     probabilityMap.Add(itemDatas[i]);
+                    mod--;
                 }
             }
         }

@@ -330,7 +330,7 @@ namespace FruitGarden
         
         public void SetVirusGrowFlag(bool flag)
         {
-            VirusCanGrow = false;
+            VirusCanGrow = flag;
         }
 
         public bool GetVirusGrowFlag()
@@ -1292,6 +1292,10 @@ namespace FruitGarden
 
         private void AdjustLevelData()
         {
+            if (data.genSquareList != null)
+            {
+                data.genSquareList.RemoveAll(genData => genData == null);
+            }
             if (data.genSquareList == null || data.genSquareList.Count == 0)
             {
                 if (data.genSquareList == null)
@@ -4043,9 +4047,9 @@ namespace FruitGarden
                         }
                         else
                         {
+                            OnSquareDeSelect(_selectSquare);
                             _selectSquare = currentSelect;
                             OnSquareSelect(currentSelect);
-                            OnSquareDeSelect(_selectSquare);
                         }
                     }                    
                 }

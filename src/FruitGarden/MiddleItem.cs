@@ -113,7 +113,7 @@ namespace FruitGarden {
             float time = 0.3f;
             isSwitching = true;
             LevelManager.Instance.GameState = GameState.SWITCHING;
-            Tweener mover = transform.DOMove(target.transform.localPosition, time);
+            Tweener mover = transform.DOMove(target.transform.position, time);
             if (callOnComplete)
             {
                 mover.OnComplete(() =>
@@ -192,7 +192,7 @@ namespace FruitGarden {
             float time = 0.3f;
             isSwitching = true;
             LevelManager.Instance.GameState = GameState.RESWITCHING;
-            Tweener mover = transform.DOMove(target.transform.localPosition, time);
+            Tweener mover = transform.DOMove(target.transform.position, time);
             if (callOnComplete)
             {
                 mover.OnComplete(() =>
@@ -232,14 +232,14 @@ namespace FruitGarden {
             {
                 squareList = _fallPath;
             }
-            if(_fallPath.Count <= 0)
+            if(squareList.Count <= 0)
             {
                 return;
             }
             Sequence tweenSeq = DOTween.Sequence();
-            for (int i = 0; i < _fallPath.Count; i++)
+            for (int i = 0; i < squareList.Count; i++)
             {
-                FallInfo info = _fallPath[i];
+                FallInfo info = squareList[i];
               
                 //下降时间
                 float time;
@@ -272,9 +272,9 @@ namespace FruitGarden {
                 }
 
                 Tweener tween = transform.DOMove(info.Target.transform.position, time);
-                if (i + 1 < _fallPath.Count)
+                if (i + 1 < squareList.Count)
                 {
-                    FallInfo next = _fallPath[i + 1];
+                    FallInfo next = squareList[i + 1];
                     if (next.IsDoor)
                     {
                         float nextSpeed;
@@ -334,7 +334,7 @@ namespace FruitGarden {
             isSwitching = false;
             busy = false;
             newGen = false;
-            if (square.MiddleItem == this)
+            if (square != null && square.MiddleItem == this)
             {
                 square.MiddleItem = null;
             }

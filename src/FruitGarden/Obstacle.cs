@@ -39,7 +39,7 @@ namespace FruitGarden
                             succ = true;
                         }
                     }
-                    else
+                    else if (life > 0)
                     {
                         life --;
                         succ = true;

@@ -1128,7 +1128,11 @@ namespace FruitGarden
 			{
 				return -1;
 			}
-			return 1;
+			if (this.row < other.row)
+			{
+				return 1;
+			}
+			return 0;
 		}
 
 		public void DoLighting()

@@ -109,6 +109,13 @@ namespace FruitGarden.Tests
         }
 
         [Fact]
+        public void AnEmptyEntryInTheGeneratingSquaresIsPassedOver()
+        {
+            var b = Play(Level(Three, "5:10").Replace("\"defaultGenList\"", "\"genSquareList\":[null],\"defaultGenList\""), Items);
+            Assert.Equal(Three.Split(';'), Board(b[0], 5, 5));
+        }
+
+        [Fact]
         public void ASwapThatMakesALineClearsItScoresCountsAMoveAndTheTargetsAndNewFruitsFallIn()
         {
             var b = Play(Level(Three, "5:10", new[] { 0, 1, 2, 0, 1 }), Swap(5, 5, 1, 2, 2, 2).Append("show GamePlayPage/ScoreBoard").Append(Items).ToArray());
