@@ -29,6 +29,7 @@ public class GameSetting : MonoBehaviour
 
     void Awake()
     {
+        instance = this;
         DebugMode = false;
     }
 

@@ -110,7 +110,7 @@ public static class InitScript
 
     public static bool IsFirstLaunch()
     {
-        int first = UnityEngine.PlayerPrefs.GetInt(FIRST_LAUNCH, 0);
+        int first = UnityEngine.PlayerPrefs.GetInt(FIRST_LAUNCH, 1);
         return first == 0 ? false : true;
     }
     public static int GetMaxLevel()
@@ -470,8 +470,8 @@ public static class InitScript
         {
             //init
             UnityEngine.PlayerPrefs.SetInt(FIRST_LAUNCH, 1);
-            UnityEngine.PlayerPrefs.SetInt(InitScript.STAR_COUNT + CurrentLevel, 0);
-            UnityEngine.PlayerPrefs.SetInt(InitScript.SCORE + CurrentLevel, 0);
+            UnityEngine.PlayerPrefs.SetInt(InitScript.STAR_COUNT + 1, 0);
+            UnityEngine.PlayerPrefs.SetInt(InitScript.SCORE + 1, 0);
             UnityEngine.PlayerPrefs.SetInt(InitScript.CURRENT_LEVEL, 1);
             if (!LuaFramework.AppConst.LevelDebugMode)
             {
@@ -492,6 +492,10 @@ public static class InitScript
 
 
 
+        }
+        else
+        {
+            UnityEngine.PlayerPrefs.SetInt(FIRST_LAUNCH, 0);
         }
         SDKMgr = AppFacade.Instance.GetManager<SDKManager> ("SDKManager");
         MaxLevel = UnityEngine.PlayerPrefs.GetInt(InitScript.MAX_LEVEL, -1);

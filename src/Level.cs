@@ -230,11 +230,20 @@ public class Level : MonoBehaviour, LoopScrollView.UILoopItem,IComparable<Level>
         {
             return 1;
         }
-        return -1;
+        if(level < other.level)
+        {
+            return -1;
+        }
+        return 0;
     }
 
     public void OnIndex()
     {
         
+    }
+
+    void OnDestroy()
+    {
+        tweenDoFade.Kill();
     }
 }

@@ -38,7 +38,7 @@ public class SelfAdaptionCamera : MonoBehaviour
         currentHeight = Screen.height;
         x = (float)currentWidth / (float)currentHeight;
         float size = baseX / x * baseSize;//当前相对size大小
-        size = Mathf.Clamp(size, 3.8f, 10);
+        size = Mathf.Clamp(size, minSize, 10);
         camera.orthographicSize = size;
     }
 }

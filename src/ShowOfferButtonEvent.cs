@@ -29,7 +29,7 @@ public class ShowOfferButtonEvent : MonoBehaviour {
             AppFacade.Instance.GetManager<SDKManager>("SDKManager").showOffer(page, taskType);
             AppFacade.Instance.GetManager<TapperEventManager>("TapperEventManager").FreeCoinClickTimes();
         }catch(Exception e) {
-            Debug.LogError(e.StackTrace);
+            Debug.LogError(e);
         }
     }
 }

@@ -3,11 +3,11 @@ using UnityEngine;
 public class testGet : MonoBehaviour
 {
     private Behaviour[] ar;
-    private Animator animator;
+    private Animation animator;
     // Start is called before the first frame update
     void Start()
     {
-        animator= (this.GetComponent("UnityEngine.Animation") as Animator);
+        animator= (this.GetComponent("UnityEngine.Animation") as Animation);
         Debug.Log(animator.GetType().ToString());
     }
 

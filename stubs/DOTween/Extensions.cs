@@ -138,6 +138,14 @@ namespace DG.Tweening
             return t;
         }
 
+        public static void Kill(this Tween t)
+        {
+            if (t != null)
+            {
+                t.killed = true;
+            }
+        }
+
         public static void Restart(this Tween t, bool includeDelay = true)
         {
             if (t == null || t.killed || t.isSequenced)

@@ -15,6 +15,9 @@ namespace FruitGarden.Tests
             foreach (var b in new[] { "Button-Play", "Button-More", "Button-Sound", "Button-Music", "Button-Rank" })
                 Assert.Contains(b, early.Substring(early.IndexOf("Buttons")));
             Assert.DoesNotContain("LoadingBar", early.Substring(early.IndexOf("Buttons")));
+            Assert.Equal(0, g.Pref("/START_COUNT/1", -1)); // the first launch starts level 1's stars and score
+            Assert.Equal(0, g.Pref("/SCORE/1", -1));
+            Assert.False(g.Prefs().ContainsKey("/START_COUNT/0"));
             Assert.Empty(g.Errors);
         }
 

@@ -459,16 +459,17 @@ namespace PribeZa.UI
                 CollectData temp = data.targetList[i];
                 image = m_TargetTrans[i].Find("image").GetComponent<Image>();
                 anim = m_TargetTrans[i].Find("anim").GetComponent<Image>();
-                image.SetNativeSize();
                 if(temp.itemData.id==0)
                 {
                     image.sprite = ItemFactory.Instance.GetItemSprite(temp.itemData.id, temp.itemData.color);
                     anim.sprite=image.sprite;
+                    image.SetNativeSize();
                 }
                 else
                 {
                     image.sprite = ItemFactory.Instance.GetItemSprite(temp.itemData.id, 0);
                     anim.sprite=image.sprite;
+                    image.SetNativeSize();
                     if(temp.itemData.id==9 || temp.itemData.id==6 || temp.itemData.id==3)
                     {
                         image.rectTransform.sizeDelta = new Vector2(108, 108);

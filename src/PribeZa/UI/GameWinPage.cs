@@ -357,6 +357,11 @@ namespace PribeZa.UI
 
         private void OnColseClick()
         {
+            if (handling)
+            {
+                return;
+            }
+            handling = true;
             GlobalDelegate.OnPageHide(this);
             GlobalDelegate.OnButtonClick();
             AppFacade.Instance.GetManager<SDKManager>("SDKManager").CallSDK(new MsgInfo(5, null));

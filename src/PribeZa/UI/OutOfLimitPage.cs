@@ -17,7 +17,7 @@ public class OutOfLimitPage : GamePage {
 
 	private int resurgencePrice = 90;
 
-	private string[] m_MessageList = new string[] { "ShowHomePage", "VIDEO_RESP"};
+	private string[] m_MessageList = new string[] { "ShowHomePage", "VIDEO_RESP", "COINS_CHANGE"};
 
 	public OutOfLimitPage() : base(UIType.Normal, UIMode.DoNothing, UICollider.None)
     {

@@ -45,16 +45,18 @@ public class RewardsStarsRemainPage : GamePage {
 		GlobalDelegate.OnPageShow (this);
 
 		int level = InitScript.GetCurrentLevel ();
-		int chapter = level / 20;
+		int chapter = (level - 1) / 40;
 		int currStar = InitScript.GetStarCountByChapter (chapter, 40);
-		starText.text = currStar + "/" + 60.ToString();
+		starText.text = currStar + "/" + StarsRewardsPage.giftStarsCount3.ToString();
 
-		if (currStar < 20) {
-			remainStarText.text = (20 - currStar).ToString();
-		} else if (currStar < 40) {
-			remainStarText.text = (40 - currStar).ToString();
-		} else if (currStar < 60) {
-			remainStarText.text = (60 - currStar).ToString();
+		if (currStar < StarsRewardsPage.giftStarsCount1) {
+			remainStarText.text = (StarsRewardsPage.giftStarsCount1 - currStar).ToString();
+		} else if (currStar < StarsRewardsPage.giftStarsCount2) {
+			remainStarText.text = (StarsRewardsPage.giftStarsCount2 - currStar).ToString();
+		} else if (currStar < StarsRewardsPage.giftStarsCount3) {
+			remainStarText.text = (StarsRewardsPage.giftStarsCount3 - currStar).ToString();
+		} else {
+			remainStarText.text = "0";
 		}
 	}
 

@@ -197,7 +197,7 @@ namespace PribeZa.UI
                 activeObj.SetActive(true);
                 unactiveObj.SetActive(false);
                 btn_close.gameObject.SetActive(false);
-                coins_text.text = StarsRewardsPage.giftRewards1.ToString();
+                coins_text.text = StarsRewardsPage.giftRewards2.ToString();
 
             }
             else if (starsCount < giftStarsCount3)

@@ -71,7 +71,7 @@ namespace PribeZa.UI
 
         public void OnTriggerClick(BaseEventData data)
         {
-            seq.Pause();
+            seq.Kill();
             LevelManager.Instance.ReadyStartGame();
             Hide();
         }
