@@ -73,7 +73,7 @@ public class EffectManager : Manager
         }
         for (int i = 0; i < ComboWordPrefab.Length; i++)
         {
-            ComboWordPrefab[i] = Resources.Load<GameObject>("Prefabs/"+EffectName.COMBO_WROD+(i+1));
+            ComboWordPrefab[i] = Resources.Load<GameObject>("Prefabs/"+EffectName.COMBO_WORD+(i+1));
         }
         samefly02Prefab = Resources.Load<GameObject>(effectPath+EffectName.SAME_02);
         samefly03Prefab = Resources.Load<GameObject>(effectPath + EffectName.SAME_03);
@@ -106,7 +106,7 @@ public class EffectManager : Manager
             }
             itemEffectMap[info.id] = obj;
         }
-        SynthetisePrefab = Resources.Load<GameObject>(effectPath + "effect_synthetise");
+        SynthetisePrefab = Resources.Load<GameObject>(effectPath + EffectName.SYNTHETISE);
         stripePrefab = Resources.Load<GameObject>(effectPath + EffectName.STRIPE);
         popScorePrefab = Resources.Load<GameObject>("Prefabs/PopScore");
         bombPrefab = Resources.Load<GameObject>(effectPath + EffectName.BOMB);
@@ -482,7 +482,7 @@ public class EffectManager : Manager
     /// </summary>
     public void PopPraiseWord(string effectName, int type = 0, System.Action callback = null)
     {
-        if (EffectName.COMBO_WROD == effectName)
+        if (EffectName.COMBO_WORD == effectName)
         {
             GameObject obj = GameObject.Instantiate<GameObject>(ComboWordPrefab[type], TTUIRoot.Instance.wordRoot);
             (obj.transform as RectTransform).anchoredPosition = new Vector2(0, 100);

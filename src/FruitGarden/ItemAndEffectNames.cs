@@ -30,7 +30,7 @@ namespace FruitGarden
 
         public static string GIFT_BOMB = "effect_lihe";
 
-        public static string COMBO_WROD = "combo_word";
+        public static string COMBO_WORD = "combo_word";
         public static string MOVE_BONUS = "move_bonus";
         public static string NO_MATCHES = "No_more_matching";
 

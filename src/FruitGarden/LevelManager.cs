@@ -783,22 +783,22 @@ namespace FruitGarden
             {
                 if (gameData.matchCombo == 3)
                 {
-                    EffectManager.Instance.PopPraiseWord(EffectName.COMBO_WROD,0);
+                    EffectManager.Instance.PopPraiseWord(EffectName.COMBO_WORD,0);
                     SoundMgr.Play("Sounds/word/word_good1", Vector3.zero, 1, true);
                 }
                 else if (gameData.matchCombo == 4)
                 {
-                    EffectManager.Instance.PopPraiseWord(EffectName.COMBO_WROD, 1);
+                    EffectManager.Instance.PopPraiseWord(EffectName.COMBO_WORD, 1);
                     SoundMgr.Play("Sounds/word/word_good2", Vector3.zero, 1, true);
                 }
                 else if (gameData.matchCombo == 5)
                 {
-                    EffectManager.Instance.PopPraiseWord(EffectName.COMBO_WROD, 2);
+                    EffectManager.Instance.PopPraiseWord(EffectName.COMBO_WORD, 2);
                     SoundMgr.Play("Sounds/word/word_good3", Vector3.zero, 1, true);
                 }
                 else if (gameData.matchCombo >= 6)
                 {
-                    EffectManager.Instance.PopPraiseWord(EffectName.COMBO_WROD, 3);
+                    EffectManager.Instance.PopPraiseWord(EffectName.COMBO_WORD, 3);
                     SoundMgr.Play("Sounds/word/word_good4", Vector3.zero, 1, true);
                 }
             }
