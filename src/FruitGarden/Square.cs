@@ -424,12 +424,12 @@ namespace FruitGarden
 			}
 			case Direction.DOWN:
 			{
-				Square bottomNeighbor3 = LevelManager.Instance.GetBottomNeighbor(this);
+				Square bottomNeighbor = LevelManager.Instance.GetBottomNeighbor(this);
 				if (this._outItems[1] != null && this._outItems[1].canLock)
 				{
 					return false;
 				}
-				if (bottomNeighbor3 != null && bottomNeighbor3._outItems[0] != null && bottomNeighbor3._outItems[0].canLock)
+				if (bottomNeighbor != null && bottomNeighbor._outItems[0] != null && bottomNeighbor._outItems[0].canLock)
 				{
 					return false;
 				}
@@ -437,12 +437,12 @@ namespace FruitGarden
 			}
 			case Direction.LEFT:
 			{
-				Square leftNeighbor3 = LevelManager.Instance.GetLeftNeighbor(this);
+				Square leftNeighbor = LevelManager.Instance.GetLeftNeighbor(this);
 				if (this._outItems[2] != null && this._outItems[2].canLock)
 				{
 					return false;
 				}
-				if (leftNeighbor3 != null && leftNeighbor3._outItems[3] != null && leftNeighbor3._outItems[3].canLock)
+				if (leftNeighbor != null && leftNeighbor._outItems[3] != null && leftNeighbor._outItems[3].canLock)
 				{
 					return false;
 				}
@@ -450,12 +450,12 @@ namespace FruitGarden
 			}
 			case Direction.RIGHT:
 			{
-				Square rightNeighbor3 = LevelManager.Instance.GetRightNeighbor(this);
+				Square rightNeighbor = LevelManager.Instance.GetRightNeighbor(this);
 				if (this._outItems[3] != null && this._outItems[3].canLock)
 				{
 					return false;
 				}
-				if (rightNeighbor3 != null && rightNeighbor3._outItems[2] != null && rightNeighbor3._outItems[2].canLock)
+				if (rightNeighbor != null && rightNeighbor._outItems[2] != null && rightNeighbor._outItems[2].canLock)
 				{
 					return false;
 				}
@@ -463,23 +463,23 @@ namespace FruitGarden
 			}
 			case Direction.LEFT_UP:
 			{
-				Square upNeighbor3 = LevelManager.Instance.GetUpNeighbor(this);
-				Square leftNeighbor2 = LevelManager.Instance.GetLeftNeighbor(this);
+				Square upNeighbor = LevelManager.Instance.GetUpNeighbor(this);
+				Square leftNeighbor = LevelManager.Instance.GetLeftNeighbor(this);
 				Square lUNeighbor = LevelManager.Instance.GetLUNeighbor(this);
-				if (this.OutItemCanLock(0) || (upNeighbor3 != null && upNeighbor3.OutItemCanLock(1)))
+				if (this.OutItemCanLock(0) || (upNeighbor != null && upNeighbor.OutItemCanLock(1)))
 				{
-					if (this.OutItemCanLock(2) || (leftNeighbor2 != null && leftNeighbor2.OutItemCanLock(3)))
+					if (this.OutItemCanLock(2) || (leftNeighbor != null && leftNeighbor.OutItemCanLock(3)))
 					{
 						return false;
 					}
-					if ((leftNeighbor2 != null && leftNeighbor2.OutItemCanLock(0)) || (lUNeighbor != null && lUNeighbor.OutItemCanLock(1)))
+					if ((leftNeighbor != null && leftNeighbor.OutItemCanLock(0)) || (lUNeighbor != null && lUNeighbor.OutItemCanLock(1)))
 					{
 						return false;
 					}
 				}
-				else if (this.OutItemCanLock(2) || (leftNeighbor2 != null && leftNeighbor2.OutItemCanLock(3)))
+				else if (this.OutItemCanLock(2) || (leftNeighbor != null && leftNeighbor.OutItemCanLock(3)))
 				{
-					if ((upNeighbor3 != null && upNeighbor3.OutItemCanLock(2)) || (lUNeighbor != null && lUNeighbor.OutItemCanLock(3)))
+					if ((upNeighbor != null && upNeighbor.OutItemCanLock(2)) || (lUNeighbor != null && lUNeighbor.OutItemCanLock(3)))
 					{
 						return false;
 					}
@@ -488,23 +488,23 @@ namespace FruitGarden
 			}
 			case Direction.LEFT_DOWN:
 			{
-				Square bottomNeighbor2 = LevelManager.Instance.GetBottomNeighbor(this);
-				Square leftNeighbor4 = LevelManager.Instance.GetLeftNeighbor(this);
+				Square bottomNeighbor = LevelManager.Instance.GetBottomNeighbor(this);
+				Square leftNeighbor = LevelManager.Instance.GetLeftNeighbor(this);
 				Square lBNeighbor = LevelManager.Instance.GetLBNeighbor(this);
-				if (this.OutItemCanLock(1) || (bottomNeighbor2 != null && bottomNeighbor2.OutItemCanLock(0)))
+				if (this.OutItemCanLock(1) || (bottomNeighbor != null && bottomNeighbor.OutItemCanLock(0)))
 				{
-					if (this.OutItemCanLock(2) || (leftNeighbor4 != null && leftNeighbor4.OutItemCanLock(3)))
+					if (this.OutItemCanLock(2) || (leftNeighbor != null && leftNeighbor.OutItemCanLock(3)))
 					{
 						return false;
 					}
-					if ((leftNeighbor4 != null && leftNeighbor4.OutItemCanLock(1)) || (lBNeighbor != null && lBNeighbor.OutItemCanLock(0)))
+					if ((leftNeighbor != null && leftNeighbor.OutItemCanLock(1)) || (lBNeighbor != null && lBNeighbor.OutItemCanLock(0)))
 					{
 						return false;
 					}
 				}
-				else if (this.OutItemCanLock(2) || (leftNeighbor4 != null && leftNeighbor4.OutItemCanLock(3)))
+				else if (this.OutItemCanLock(2) || (leftNeighbor != null && leftNeighbor.OutItemCanLock(3)))
 				{
-					if ((bottomNeighbor2 != null && bottomNeighbor2.OutItemCanLock(2)) || (lBNeighbor != null && lBNeighbor.OutItemCanLock(3)))
+					if ((bottomNeighbor != null && bottomNeighbor.OutItemCanLock(2)) || (lBNeighbor != null && lBNeighbor.OutItemCanLock(3)))
 					{
 						return false;
 					}
@@ -513,23 +513,23 @@ namespace FruitGarden
 			}
 			case Direction.RIGHT_UP:
 			{
-				Square upNeighbor2 = LevelManager.Instance.GetUpNeighbor(this);
-				Square rightNeighbor2 = LevelManager.Instance.GetRightNeighbor(this);
+				Square upNeighbor = LevelManager.Instance.GetUpNeighbor(this);
+				Square rightNeighbor = LevelManager.Instance.GetRightNeighbor(this);
 				Square rUNeighbor = LevelManager.Instance.GetRUNeighbor(this);
-				if (this.OutItemCanLock(0) || (upNeighbor2 != null && upNeighbor2.OutItemCanLock(1)))
+				if (this.OutItemCanLock(0) || (upNeighbor != null && upNeighbor.OutItemCanLock(1)))
 				{
-					if (this.OutItemCanLock(3) || (rightNeighbor2 != null && rightNeighbor2.OutItemCanLock(2)))
+					if (this.OutItemCanLock(3) || (rightNeighbor != null && rightNeighbor.OutItemCanLock(2)))
 					{
 						return false;
 					}
-					if ((rightNeighbor2 != null && rightNeighbor2.OutItemCanLock(0)) || (rUNeighbor != null && rUNeighbor.OutItemCanLock(1)))
+					if ((rightNeighbor != null && rightNeighbor.OutItemCanLock(0)) || (rUNeighbor != null && rUNeighbor.OutItemCanLock(1)))
 					{
 						return false;
 					}
 				}
-				else if (this.OutItemCanLock(3) || (rightNeighbor2 != null && rightNeighbor2.OutItemCanLock(2)))
+				else if (this.OutItemCanLock(3) || (rightNeighbor != null && rightNeighbor.OutItemCanLock(2)))
 				{
-					if ((upNeighbor2 != null && upNeighbor2.OutItemCanLock(3)) || (rUNeighbor != null && rUNeighbor.OutItemCanLock(2)))
+					if ((upNeighbor != null && upNeighbor.OutItemCanLock(3)) || (rUNeighbor != null && rUNeighbor.OutItemCanLock(2)))
 					{
 						return false;
 					}
@@ -594,20 +594,20 @@ namespace FruitGarden
 			{
 				this.FindMoreMatch(FindSeparating.VERTICAL, this._middleItem.color, this.map, GlobalMap);
 			}
-			foreach (Square value in this.map.Values)
+			foreach (Square square in this.map.Values)
 			{
-				if (!GlobalMap.ContainsValue(value))
+				if (!GlobalMap.ContainsValue(square))
 				{
-					GlobalMap.Add(GlobalMap.Count, value);
+					GlobalMap.Add(GlobalMap.Count, square);
 				}
 			}
 			if (this.map.Count >= matchs)
 			{
-				foreach (Square value2 in this.map.Values)
+				foreach (Square square in this.map.Values)
 				{
-					if (!list.Contains(value2))
+					if (!list.Contains(square))
 					{
-						list.Add(value2);
+						list.Add(square);
 					}
 				}
 			}
@@ -616,20 +616,20 @@ namespace FruitGarden
 			{
 				this.FindMoreMatch(FindSeparating.HORIZONTAL, this._middleItem.color, this.map, GlobalMap);
 			}
-			foreach (Square value3 in this.map.Values)
+			foreach (Square square in this.map.Values)
 			{
-				if (!GlobalMap.ContainsValue(value3))
+				if (!GlobalMap.ContainsValue(square))
 				{
-					GlobalMap.Add(GlobalMap.Count, value3);
+					GlobalMap.Add(GlobalMap.Count, square);
 				}
 			}
 			if (this.map.Count >= matchs)
 			{
-				foreach (Square value4 in this.map.Values)
+				foreach (Square square in this.map.Values)
 				{
-					if (!list.Contains(value4))
+					if (!list.Contains(square))
 					{
-						list.Add(value4);
+						list.Add(square);
 					}
 				}
 			}
@@ -761,28 +761,28 @@ namespace FruitGarden
 			}
 			this._outItems[outData.direction] = item;
 			item.square = this;
-			float num = 0f;
-			float num2 = 0f;
+			float offsetX = 0f;
+			float offsetY = 0f;
 			switch (outData.direction)
 			{
 			case 0:
-				num = 0f;
-				num2 = 0.26f;
+				offsetX = 0f;
+				offsetY = 0.26f;
 				break;
 			case 1:
-				num = 0f;
-				num2 = -0.26f;
+				offsetX = 0f;
+				offsetY = -0.26f;
 				break;
 			case 2:
-				num = -0.26f;
-				num2 = 0f;
+				offsetX = -0.26f;
+				offsetY = 0f;
 				break;
 			case 3:
-				num = 0.26f;
-				num2 = 0f;
+				offsetX = 0.26f;
+				offsetY = 0f;
 				break;
 			}
-			item.transform.position = base.transform.position + new Vector3(num, num2, 0f);
+			item.transform.position = base.transform.position + new Vector3(offsetX, offsetY, 0f);
 			item.Refresh();
 			return true;
 		}
@@ -816,61 +816,61 @@ namespace FruitGarden
 
 		public void OnExternalCrash(CrashType type)
 		{
-			int num = 0;
+			int score = 0;
 			if (this._coverItem != null)
 			{
 				if (this._coverItem.OnExternalCrush(type, null))
 				{
-					num += Data.ItemInfos[this._coverItem.baseData.id].score;
+					score += Data.ItemInfos[this._coverItem.baseData.id].score;
 				}
 			}
 			else if (this._middleItem != null && this._middleItem.OnExternalCrush(type, null))
 			{
-				num += Data.ItemInfos[this._middleItem.baseData.id].score;
+				score += Data.ItemInfos[this._middleItem.baseData.id].score;
 			}
-			if (num > 0)
+			if (score > 0)
 			{
-				Square.OnSquareExterCrash.Invoke(this, num, type);
+				Square.OnSquareExterCrash.Invoke(this, score, type);
 			}
 		}
 
 		public void OnInternalCrash(CrashType type = CrashType.MATCH, Item item = null, bool es = true)
 		{
-			int num = 0;
+			int score = 0;
 			int currentCombo = LevelManager.Instance.gameData.currentCombo;
 			float socreWeight = Util.GetSocreWeight(type);
 			if (this._coverItem != null)
 			{
 				if (this._coverItem.OnInternalCrush(type, item, true))
 				{
-					int num2 = Data.ItemInfos[this._coverItem.baseData.id].score;
-					num += Mathf.RoundToInt(num2 * socreWeight);
+					int coverScore = Data.ItemInfos[this._coverItem.baseData.id].score;
+					score += Mathf.RoundToInt(coverScore * socreWeight);
 				}
 			}
 			else
 			{
 				if ((this._middleItem == null || this._middleItem is MatchItem || this._middleItem.baseData.id == 8) && this._bottomItem != null && this._bottomItem.OnInternalCrush(type, item, true))
 				{
-					int num3 = Data.ItemInfos[this._bottomItem.baseData.id].score;
-					num += Mathf.RoundToInt((float)num3 * socreWeight);
+					int bottomScore = Data.ItemInfos[this._bottomItem.baseData.id].score;
+					score += Mathf.RoundToInt(bottomScore * socreWeight);
 					if (this._bottomItem is FloorItem && this._bottomItem.kinds == 0)
 					{
-						num += num3 * currentCombo;
+						score += bottomScore * currentCombo;
 					}
 				}
 				if (this._middleItem != null && this._middleItem.OnInternalCrush(type, item, es))
 				{
-					int num4 = Data.ItemInfos[this._middleItem.baseData.id].score;
-					num += Mathf.RoundToInt((float)num4 * socreWeight);
+					int middleScore = Data.ItemInfos[this._middleItem.baseData.id].score;
+					score += Mathf.RoundToInt(middleScore * socreWeight);
 					if (this._middleItem is MatchItem && this._middleItem.kinds == 0)
 					{
-						num += num4 * currentCombo;
+						score += middleScore * currentCombo;
 					}
 				}
 			}
-			if (num > 0)
+			if (score > 0)
 			{
-				Square.OnSquareInterCrash.Invoke(this, num, type);
+				Square.OnSquareInterCrash.Invoke(this, score, type);
 			}
 		}
 
@@ -904,50 +904,50 @@ namespace FruitGarden
 			if (exitDir != -1 && enterDir != -1)
 			{
 				List<Item> list = new List<Item>();
-				Vector3 vector = Vector3.zero;
+				Vector3 exitPos = Vector3.zero;
 				if (this._bottomItem != null)
 				{
 					Item item = ItemFactory.Instance.CreateItem(this._bottomItem.baseData);
 					item.transform.position = source.transform.position;
-					vector = item.transform.position;
+					exitPos = item.transform.position;
 					list.Add(item);
 				}
 				if (this._middleItem != null)
 				{
-					Item item2 = ItemFactory.Instance.CreateItem(this._middleItem.baseData);
-					item2.transform.position = source.transform.position;
-					vector = item2.transform.position;
-					list.Add(item2);
+					Item item = ItemFactory.Instance.CreateItem(this._middleItem.baseData);
+					item.transform.position = source.transform.position;
+					exitPos = item.transform.position;
+					list.Add(item);
 				}
 				if (this._coverItem != null)
 				{
-					Item item3 = ItemFactory.Instance.CreateItem(this._coverItem.baseData);
-					item3.transform.position = source.transform.position;
-					vector = item3.transform.position;
-					list.Add(item3);
+					Item item = ItemFactory.Instance.CreateItem(this._coverItem.baseData);
+					item.transform.position = source.transform.position;
+					exitPos = item.transform.position;
+					list.Add(item);
 				}
 				switch (exitDir)
 				{
 				case 0:
-					vector += Vector3.up * 0.512f;
+					exitPos += Vector3.up * 0.512f;
 					break;
 				case 1:
-					vector += Vector3.down * 0.512f;
+					exitPos += Vector3.down * 0.512f;
 					break;
 				case 2:
-					vector += Vector3.left * 0.512f;
+					exitPos += Vector3.left * 0.512f;
 					break;
 				case 3:
-					vector += Vector3.right * 0.512f;
+					exitPos += Vector3.right * 0.512f;
 					break;
 				}
 				for (int i = 0; i < list.Count; i++)
 				{
-					Item item4 = list[i];
-					item4.transform.DOMove(vector, 0.5f).SetDelay(0.15f).SetEase(Ease.OutBack)
+					Item item = list[i];
+					item.transform.DOMove(exitPos, 0.5f).SetDelay(0.15f).SetEase(Ease.OutBack)
 						.OnComplete(delegate
 						{
-							UnityEngine.Object.Destroy(item4.gameObject);
+							UnityEngine.Object.Destroy(item.gameObject);
 						});
 				}
 				switch (enterDir)
