@@ -103,7 +103,7 @@ namespace FruitGarden
                         if (_instance == null)
                         {
                             GameObject prefab = Resources.Load<GameObject>("Prefabs/Level");
-                            GameObject go = (GameObject)Instantiate(prefab);
+                            GameObject go = Instantiate(prefab);
                             go.name = "Level";
                             if (go == null)
                             {
@@ -112,7 +112,7 @@ namespace FruitGarden
 
                             _instance = go.GetComponent<LevelManager>();
                             if(_instance == null)
-                                _instance = go.AddComponent<LevelManager>() as LevelManager;
+                                _instance = go.AddComponent<LevelManager>();
                             return _instance;
                         }
                     }

@@ -56,7 +56,7 @@ namespace FruitGarden
         {
             
             StartCoroutine(StartLoadSprite());
-            GameObject[] texture2D = (GameObject[])Resources.LoadAll<GameObject>("Sprite");
+            GameObject[] spriteObjects = Resources.LoadAll<GameObject>("Sprite");
 
         }
 

@@ -162,14 +162,14 @@ namespace FruitGarden
 			{
 				this.squareRender.sprite = this.sprites[1];
 			}
-			base.transform.localScale = Vector2.one * 0.4f;
+			base.transform.localScale = Vector2.one * SCALE_FACTOR;
 		}
 
 		public void SetPosition(int row, int col, Vector3 StarPos)
 		{
 			this._row = row;
 			this._col = col;
-			base.transform.localPosition = new Vector3(StarPos.x + (float)col * 51.2f / 100f, StarPos.y - (float)row * 51.2f / 100f, 0f);
+			base.transform.localPosition = new Vector3(StarPos.x + col * SCALE_WIDTH / 100f, StarPos.y - row * SCALE_HEIGHT / 100f, 0f);
 			this.OnInitialize();
 		}
 
