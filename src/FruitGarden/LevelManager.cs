@@ -939,11 +939,11 @@ namespace FruitGarden
             {
                 foreach (var outItem in data.outItems)
                 {
-                    var squar = GetSquare(outItem.row, outItem.col);
-                    if (squar != null)
+                    var square = GetSquare(outItem.row, outItem.col);
+                    if (square != null)
                     {
-                        Item help = ItemFactory.Instance.CreateItem(outItem);
-                        squar.AddItem(help);
+                        Item item = ItemFactory.Instance.CreateItem(outItem);
+                        square.AddItem(item);
                     }
                 }
             }
@@ -2181,48 +2181,48 @@ namespace FruitGarden
 
             List<GenInfo> genList = new List<GenInfo>();
 
-            List<List<Square>> matchIds = GetMatch(FindSeparating.HORIZONTAL);
-            foreach (List<Square> FMMs in matchIds)
+            List<List<Square>> rows = GetMatch(FindSeparating.HORIZONTAL);
+            foreach (List<Square> row in rows)
             {
-                if (FMMs.Count >= 5)
+                if (row.Count >= 5)
                 {
                     BaseItemData data = new BaseItemData(8,0);
-                    genList.Add(new GenInfo(FMMs[0], data,FMMs));
+                    genList.Add(new GenInfo(row[0], data,row));
                 }
                 else
                 {
                     var suitable = false;
-                    foreach (Square sq in FMMs)
+                    foreach (Square sq in row)
                     {
                         var fs = sq.FindMatchAround(FindSeparating.VERTICAL);
                         if (fs.Count > 2 && fs.Count < 5)
                         {
                             suitable = true;
                             BaseItemData data = new BaseItemData(7,sq.MiddleItem.color);
-                            List<Square> lll = new List<Square>();
-                            lll.AddRange(FMMs);
-                            lll.Remove(FMMs[0]);
-                            lll.AddRange(fs);
-                            genList.Add(new GenInfo(sq, data,lll));
+                            List<Square> merged = new List<Square>();
+                            merged.AddRange(row);
+                            merged.Remove(row[0]);
+                            merged.AddRange(fs);
+                            genList.Add(new GenInfo(sq, data,merged));
                             break;
                         }
                         else if (fs.Count >= 5)
                         {
                             suitable = true;
                             BaseItemData data = new BaseItemData(8,sq.MiddleItem.color);
-                            List<Square> lll = new List<Square>();
-                            lll.AddRange(FMMs);
-                            lll.Remove(FMMs[0]);
-                            lll.AddRange(fs);
-                            genList.Add(new GenInfo(sq, data,lll));
+                            List<Square> merged = new List<Square>();
+                            merged.AddRange(row);
+                            merged.Remove(row[0]);
+                            merged.AddRange(fs);
+                            genList.Add(new GenInfo(sq, data,merged));
                             break;
                         }
                         Square.SquareListPool.Release(fs);
                     }
-                    if (!suitable && FMMs.Count == 4)
+                    if (!suitable && row.Count == 4)
                     {
-                        BaseItemData data = new BaseItemData(2,FMMs[0].MiddleItem.color);
-                        genList.Add(new GenInfo(FMMs[0], data,FMMs));
+                        BaseItemData data = new BaseItemData(2,row[0].MiddleItem.color);
+                        genList.Add(new GenInfo(row[0], data,row));
                     }
                 }
             }
@@ -2309,9 +2309,9 @@ namespace FruitGarden
             {
                 Square.SquareListPool.Release(matchList[i]);
             }   
-            for (int i = 0; i < matchIds.Count; i++)
+            for (int i = 0; i < rows.Count; i++)
             {
-                Square.SquareListPool.Release(matchIds[i]);
+                Square.SquareListPool.Release(rows[i]);
             }   
             for (int i = 0; i < columns.Count; i++)
             {
@@ -3238,7 +3238,6 @@ namespace FruitGarden
                     break;
                 case EliminateType.THREE_HORIZONTAL:
                     SoundMgr.Play("Sounds/sound_tool_bomb_line", Vector3.zero, 1, true);
-                    List<Square> list = null;
                     if (target.row - 1 >= 0)
                     {
                         EffectManager.Instance.PlayAnimation(EffectName.STRIPE, target.GetUpPos());
@@ -3258,7 +3257,6 @@ namespace FruitGarden
                     sequence.AppendCallback(() =>
                     {
                         SoundMgr.Play("Sounds/sound_tool_bomb_line", Vector3.zero, 1, true);
-                        List<Square> t = null;
                         if (target.col - 1 >= 0)
                         {
                             EffectManager.Instance.PlayAnimation(EffectName.STRIPE, target.GetLeftPos(), Quaternion.Euler(0, 0, 90));
@@ -3287,7 +3285,6 @@ namespace FruitGarden
                 case EliminateType.THREE_VERTICAL:
                     
                     SoundMgr.Play("Sounds/sound_tool_bomb_line", Vector3.zero, 1, true);
-                    List<Square> list1 = null;
                     if (target.col - 1 >= 0)
                     {
                         EffectManager.Instance.PlayAnimation(EffectName.STRIPE, target.GetLeftPos(), Quaternion.Euler(0, 0, 90));
@@ -3307,7 +3304,6 @@ namespace FruitGarden
                     sequence1.AppendCallback(() =>
                     {
                         SoundMgr.Play("Sounds/sound_tool_bomb_line", Vector3.zero, 1, true);
-                        List<Square> t = null;
                         if (target.row - 1 >= 0)
                         {
                             EffectManager.Instance.PlayAnimation(EffectName.STRIPE, target.GetUpPos());
@@ -4269,25 +4265,25 @@ namespace FruitGarden
                         {
                             GameState = FruitGarden.GameState.NONE;
                             
-                            List<Item> bigStripes = new List<Item>();
-                            List<Item> stickFigures = new List<Item>();
-                            bigStripes.AddRange(GetAllItemByID(8));
-                            stickFigures.AddRange(GetAllItemByID(1000));
+                            List<Item> colorfulItems = new List<Item>();
+                            List<Item> stripesAndBombs = new List<Item>();
+                            colorfulItems.AddRange(GetAllItemByID(8));
+                            stripesAndBombs.AddRange(GetAllItemByID(1000));
                             
-                            List<Square> havestickFigureSquarelist = new List<Square>();
-                            for (int i = 0; i < stickFigures.Count; ++i)
+                            List<Square> specialSquares = new List<Square>();
+                            for (int i = 0; i < stripesAndBombs.Count; ++i)
                             {
-                                if(stickFigures[i] != null && 
-                                   stickFigures[i].square!=null && 
-                                   stickFigures[i].square.CoverItem == null)
+                                if(stripesAndBombs[i] != null && 
+                                   stripesAndBombs[i].square!=null && 
+                                   stripesAndBombs[i].square.CoverItem == null)
                                 {
-                                    havestickFigureSquarelist.Add(stickFigures[i].square);
+                                    specialSquares.Add(stripesAndBombs[i].square);
                                 }
                             }
 
-                            for (int i = 0; i < bigStripes.Count;i++)
+                            for (int i = 0; i < colorfulItems.Count;i++)
                             {
-                                Item item = bigStripes[i];
+                                Item item = colorfulItems[i];
                                 if(item == null || 
                                     item.destroying ||
                                     item.square == null ||
@@ -4296,15 +4292,15 @@ namespace FruitGarden
                                     continue;
                                 }
                                 
-                                havestickFigureSquarelist.Insert(0, item.square);
+                                specialSquares.Insert(0, item.square);
 
                             }
                             
-                            if (havestickFigureSquarelist.Count > 0)
+                            if (specialSquares.Count > 0)
                             {
-                                for (int i = 0; i < havestickFigureSquarelist.Count; i++)
+                                for (int i = 0; i < specialSquares.Count; i++)
                                 {
-                                    Square sq = havestickFigureSquarelist[i];
+                                    Square sq = specialSquares[i];
                                     if (sq != null && sq.MiddleItem != null && !sq.MiddleItem.destroying)
                                     {
                                         if (sq.MiddleItem.baseData.id == 8)
