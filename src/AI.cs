@@ -829,10 +829,10 @@ public class AI : MonoBehaviour {
         }
 
         bool tryMatch = false;
-        Square swi1 = null;
-        Square swi2 = null;
-        Square swi3 = null;
-        Square swi4 = null;
+        Square toMoveHere = null;
+        Square toMoveThis = null;
+        Square toMatch1 = null;
+        Square toMatch2 = null;
 
         for (int i = 0; i < colors.Count; i++)
         {
@@ -844,13 +844,13 @@ public class AI : MonoBehaviour {
 
             tryMatch = true;
 
-            swi3 = color[0];
-            swi4 = color[1];
-            swi2 = color[2];
+            toMatch1 = color[0];
+            toMatch2 = color[1];
+            toMoveThis = color[2];
 
-            allSquares.Remove(swi3);
-            allSquares.Remove(swi4);
-            allSquares.Remove(swi2);
+            allSquares.Remove(toMatch1);
+            allSquares.Remove(toMatch2);
+            allSquares.Remove(toMoveThis);
 
             break;
         }
@@ -861,11 +861,11 @@ public class AI : MonoBehaviour {
             for (int i = 0; i < colors.Count; i++)
             {
                 List<Square> color = colors[i];
-                if ( color.Count > 0 && color[0].MiddleItem.color != swi2.MiddleItem.color)
+                if ( color.Count > 0 && color[0].MiddleItem.color != toMoveThis.MiddleItem.color)
                 {
-                    swi1 = color[0];
+                    toMoveHere = color[0];
 
-                    allSquares.Remove(swi1);
+                    allSquares.Remove(toMoveHere);
 
                     foundAnother = true;
                     break;
@@ -874,10 +874,10 @@ public class AI : MonoBehaviour {
 
             if (foundAnother)
             {
-                swi1.MiddleItem.SwitchWithSquare(moveHere);
-                swi3.MiddleItem.SwitchWithSquare(Match1);
-                swi4.MiddleItem.SwitchWithSquare(Match2);
-                swi2.MiddleItem.SwitchWithSquare(moveThis);
+                toMoveHere.MiddleItem.SwitchWithSquare(moveHere);
+                toMatch1.MiddleItem.SwitchWithSquare(Match1);
+                toMatch2.MiddleItem.SwitchWithSquare(Match2);
+                toMoveThis.MiddleItem.SwitchWithSquare(moveThis);
                 allSquares.Remove(moveHere);
                 allSquares.Remove(moveThis);
                 allSquares.Remove(Match1);
@@ -902,10 +902,10 @@ public class AI : MonoBehaviour {
 
                 Sequence s = DOTween.Sequence();
 
-                s.Join(swi1.MiddleItem.transform.DOMove(swi1.transform.position, toPositionTime));
-                s.Join(swi3.MiddleItem.transform.DOMove(swi3.transform.position, toPositionTime));
-                s.Join(swi4.MiddleItem.transform.DOMove(swi4.transform.position, toPositionTime));
-                s.Join(swi2.MiddleItem.transform.DOMove(swi2.transform.position, toPositionTime));
+                s.Join(toMoveHere.MiddleItem.transform.DOMove(toMoveHere.transform.position, toPositionTime));
+                s.Join(toMatch1.MiddleItem.transform.DOMove(toMatch1.transform.position, toPositionTime));
+                s.Join(toMatch2.MiddleItem.transform.DOMove(toMatch2.transform.position, toPositionTime));
+                s.Join(toMoveThis.MiddleItem.transform.DOMove(toMoveThis.transform.position, toPositionTime));
                 s.Join(moveHere.MiddleItem.transform.DOMove(moveHere.transform.position, toPositionTime));
                 s.Join(Match1.MiddleItem.transform.DOMove(Match1.transform.position, toPositionTime));
                 s.Join(Match2.MiddleItem.transform.DOMove(Match2.transform.position, toPositionTime));

@@ -22,7 +22,7 @@ namespace FruitGarden
         private bool m_IsPause;
         private List<Square> allSquares;
         private RelationData[,] doorMap;
-        private RelationData[,] doorMap2;
+        private RelationData[,] doorEndMap;
         private GameObject BG;
         private GameBG m_GameBG;
         public int locationLevel;
@@ -1119,7 +1119,7 @@ namespace FruitGarden
         private void AdjustDoor()
         {
             doorMap = new RelationData[data.maxRows, data.maxCols];
-            doorMap2 = new RelationData[data.maxRows, data.maxCols];
+            doorEndMap = new RelationData[data.maxRows, data.maxCols];
             if (data.doorList != null)
             {
                 foreach (RelationData rdata in data.doorList)
@@ -1133,7 +1133,7 @@ namespace FruitGarden
 
 
                         doorMap[square.row, square.col] = rdata;
-                        doorMap2[square1.row, square1.col] = rdata;
+                        doorEndMap[square1.row, square1.col] = rdata;
                     }
                 }
             }
@@ -3724,7 +3724,7 @@ namespace FruitGarden
 
                 if (nb.MiddleItem == null && !IsGenSquare(nb))
                 {
-                    RelationData d = doorMap2[nb.row, nb.col];
+                    RelationData d = doorEndMap[nb.row, nb.col];
                     if (d == null)
                     {
                         nb = GetUpNeighbor(nb);
@@ -3741,7 +3741,7 @@ namespace FruitGarden
                         return true;
                     }
 
-                    RelationData d = doorMap2[nb.row, nb.col];
+                    RelationData d = doorEndMap[nb.row, nb.col];
                     if (d == null)
                     {
                         nb = GetUpNeighbor(nb);
