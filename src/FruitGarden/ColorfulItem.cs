@@ -9,8 +9,8 @@ namespace FruitGarden
     {
         public override bool OnInternalCrush(CrashType type, Item crushItem = null, bool es = true)
         {
-            bool flag = base.OnInternalCrush(type, crushItem, true);
-            if (flag)
+            bool crushed = base.OnInternalCrush(type, crushItem, true);
+            if (crushed)
             {
                 Square lockSquare = null;
                 if (crushItem != null)
@@ -19,7 +19,7 @@ namespace FruitGarden
                 }
                 LevelManager.Instance.SpecialEliminate(square, EliminateType.SAME_COLOR, lockSquare, es);
             }
-            return flag;
+            return crushed;
         }
 
         public virtual void SwitchWithItem(MiddleItem item)
@@ -48,17 +48,17 @@ namespace FruitGarden
                                     if (square.MiddleItem.baseData.id == 0 || square.MiddleItem.baseData.id == 15)
                                     {
                                         int tmpIndex = Random.Range(0, 2);
-                                        Item q = null;
+                                        Item stripe = null;
                                         if (tmpIndex == 0)
                                         {
-                                            q = ItemFactory.Instance.CreateItem(new BaseItemData(1, match.color, 1));
+                                            stripe = ItemFactory.Instance.CreateItem(new BaseItemData(1, match.color, 1));
                                         }
                                         else
                                         {
-                                            q = ItemFactory.Instance.CreateItem(new BaseItemData(2, match.color, 1));
+                                            stripe = ItemFactory.Instance.CreateItem(new BaseItemData(2, match.color, 1));
                                         }
-                                        square.AddItem(q);
-                                        q.PlayAnimation("ChangeToStripe");
+                                        square.AddItem(stripe);
+                                        stripe.PlayAnimation("ChangeToStripe");
                                     }
                                 }
                             }
@@ -80,9 +80,9 @@ namespace FruitGarden
                                 {
                                     if (square.MiddleItem.baseData.id == 0 || square.MiddleItem.baseData.id == 15)
                                     {
-                                        Item q = ItemFactory.Instance.CreateItem(new BaseItemData(7, match.color, 1));
-                                        square.AddItem(q);
-                                        q.PlayAnimation("ChangeToSudoku");
+                                        Item bomb = ItemFactory.Instance.CreateItem(new BaseItemData(7, match.color, 1));
+                                        square.AddItem(bomb);
+                                        bomb.PlayAnimation("ChangeToSudoku");
                                     }
                                 }
                             }

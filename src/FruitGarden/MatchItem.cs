@@ -10,8 +10,8 @@ namespace FruitGarden
         //条纹和炸弹被消除时触发各自的特效
         public override bool OnInternalCrush(CrashType type, Item crushItem = null, bool es = true)
         {
-            bool flag = base.OnInternalCrush(type, crushItem, es);
-            if (flag && es && destroying && IsSpecialEliminate())
+            bool crushed = base.OnInternalCrush(type, crushItem, es);
+            if (crushed && es && destroying && IsSpecialEliminate())
             {
                 Square lockSquare = null;
                 if (crushItem != null)
@@ -29,7 +29,7 @@ namespace FruitGarden
                 }
                 LevelManager.Instance.SpecialEliminate(square, eliminate, lockSquare, es);
             }
-            return flag;
+            return crushed;
         }
 
         public bool IsSpecialEliminate()
