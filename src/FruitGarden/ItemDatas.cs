@@ -142,11 +142,11 @@ namespace FruitGarden
         public int index;
         public int chapter;
 
-        public LevelInfo(LevelData data, int l, int g)
+        public LevelInfo(LevelData data, int index, int chapter)
         {
             this.data = data;
-            index = l;
-            chapter = g;
+            this.index = index;
+            this.chapter = chapter;
         }
     }
 
