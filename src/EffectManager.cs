@@ -367,7 +367,7 @@ public class EffectManager : Manager
  
             move.effect = same02;
             same02.SetActive(false);
-            move.StarPos = target;
+            move.StartPos = target;
             move.EndPos = pointlist[i];
             move.StartMove(i * 0.1f);
             move.onStart = () =>

@@ -8,7 +8,7 @@ public class LineFlashMove : MonoBehaviour
     private Vector2 m_EndPos;
     private float Speed { get; set; }
 
-    public Vector2 StarPos
+    public Vector2 StartPos
     {
         get { return m_StartPos; }
         set { if (!m_Running)m_StartPos = value; }

@@ -5,33 +5,33 @@ public class TweenPositionArc : MonoBehaviour
 {
     public Transform from;
     public Transform to;
-    private float mF1;
-    private float mF2;
-    private float mFloat;
-    public bool isYes;
+    private float mOffsetY;
+    private float mOffsetX;
+    private float mTime;
+    public bool isMoving;
 
     // Use this for initialization
     void Start()
     {
-        mF1 = Random.Range(-5f, 5f);
-        mF2 = Random.Range(0f, 1f);
+        mOffsetY = Random.Range(-5f, 5f);
+        mOffsetX = Random.Range(0f, 1f);
 
-        isYes = true;
+        isMoving = true;
     }
 
     // Update is called once per frame
     void Update()
     {
-        if (isYes)
+        if (isMoving)
         {
-            mFloat += Time.deltaTime;
+            mTime += Time.deltaTime;
             var pos = (from.position + to.position) * 0.5f;
             
-            pos -= new Vector3(mF2, mF1, 0);
+            pos -= new Vector3(mOffsetX, mOffsetY, 0);
             var relativeStart = from.position - pos;
             var relativeEnd = to.position - pos;
             
-            transform.position = Vector3.Slerp(relativeStart, relativeEnd, mFloat);
+            transform.position = Vector3.Slerp(relativeStart, relativeEnd, mTime);
             transform.position += pos;
 
             if (transform.position == to.position)
