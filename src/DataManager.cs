@@ -22,8 +22,8 @@ public class DataManager : Manager
 
     public void Initialize()
     {
-        TextAsset textAsset1 = Resources.Load<TextAsset>("Config/ItemConfig");
-        ItemConfigs = JsonConvert.DeserializeObject<Dictionary<string, ItemConfig>>(textAsset1.text);
+        TextAsset textAsset = Resources.Load<TextAsset>("Config/ItemConfig");
+        ItemConfigs = JsonConvert.DeserializeObject<Dictionary<string, ItemConfig>>(textAsset.text);
         Data.Init(ItemConfigs);
     }
 }

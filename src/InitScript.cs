@@ -258,8 +258,7 @@ public static class InitScript
 
     public static int GetStarCount(int level)
     {
-        int starCount = UnityEngine.PlayerPrefs.GetInt(STAR_COUNT + level, -1);
-        return starCount;
+        return UnityEngine.PlayerPrefs.GetInt(STAR_COUNT + level, -1);
     }
 
     public static int GetStarCountByChapter(int chapter, int baseLevelCount)
@@ -282,8 +281,7 @@ public static class InitScript
 
     public static int GetScore(int level)
     {
-        int score = UnityEngine.PlayerPrefs.GetInt(SCORE + level, -1);
-        return score;
+        return UnityEngine.PlayerPrefs.GetInt(SCORE + level, -1);
     }
 
     public static void AddLaunchTime(int time = 1)

@@ -19,7 +19,7 @@ public class SelfAdaptionCamera : MonoBehaviour
         currentWidth = Screen.width;
         currentHeight = Screen.height;
         x = (float)currentWidth / (float)currentHeight;
-        baseX = (float)ReSolution.x / (float)ReSolution.y;
+        baseX = ReSolution.x / ReSolution.y;
         camera = GetComponent<Camera>();
         ReSize();
     }

@@ -17,10 +17,8 @@ public class SquareLighting : MonoBehaviour
     {
         gameObject.SetActive(true);
         var seq = DOTween.Sequence();
-        var setting = spriteRender.DOFade(0.8f, 0.35f);
-        var setting1 = spriteRender.DOFade(0f, 0.35f);
-        seq.Append(setting);
-        seq.Append(setting1);
+        seq.Append(spriteRender.DOFade(0.8f, 0.35f));
+        seq.Append(spriteRender.DOFade(0f, 0.35f));
         seq.AppendCallback(() => { gameObject.SetActive(false); });
         seq.Play();
     }
