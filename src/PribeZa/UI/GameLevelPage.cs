@@ -207,11 +207,11 @@ namespace PribeZa.UI
                 {
                     rectTrans.GetComponent<LoopScrollView.UILoopItem>().OnIndex();
                 }
-                corMgr.OnStartCoroutine(Dodododod());
+                corMgr.OnStartCoroutine(EnableLocationLater());
             }
         }
 
-        IEnumerator Dodododod()
+        IEnumerator EnableLocationLater()
         {
             yield return new WaitForSeconds(1.25f);
             canBeLocation = true;
