@@ -263,7 +263,7 @@ public class GameMainPage : GamePage {
         rankLoading.gameObject.SetActive(true);
 
         SDKData scoreData = new SDKData();
-        scoreData.ID = 41;
+        scoreData.ID = (int)SDK_TASK.SUBMIT_SCORE;
         scoreData.intValue = InitScript.GetCurrentLevel() - 1;
         AppFacade.Instance.GetManager<SDKManager>("SDKManager").CallSDK(new MsgInfo(scoreData.ID, scoreData));
 
@@ -394,7 +394,7 @@ public class GameMainPage : GamePage {
             // 以防有时候前面登陆失败了 切换页面也不会重连
             if (!btn_connect.gameObject.activeSelf) {
                 SDKData scoreData = new SDKData();
-                scoreData.ID = 41;
+                scoreData.ID = (int)SDK_TASK.SUBMIT_SCORE;
                 scoreData.intValue = InitScript.GetCurrentLevel() - 1;
                 AppFacade.Instance.GetManager<SDKManager>("SDKManager").CallSDK(new MsgInfo(scoreData.ID, scoreData));
 

@@ -125,7 +125,7 @@ namespace PribeZa.UI
         }
         private void OnMoreClick()
         {
-            MsgInfo msg = new MsgInfo(12, null);
+            MsgInfo msg = new MsgInfo((int)SDK_TASK.POP_GAME, null);
             SDKMgr.CallSDK(msg);
             clickedMore = true;
             btn_more.transform.Find("Image").gameObject.SetActive(false);
@@ -162,12 +162,12 @@ namespace PribeZa.UI
         {
             GlobalDelegate.OnButtonClick();
             SDKData x = new SDKData();
-            x.ID = 41;
+            x.ID = (int)SDK_TASK.SUBMIT_SCORE;
             x.intValue = InitScript.GetCurrentLevel() - 1;
             MsgInfo info = new MsgInfo(x.ID, x);
             SDKMgr.CallSDK(info);
 
-            SDKMgr.CallSDK(38);
+            SDKMgr.CallSDK((int)SDK_TASK.ShowGameRank);
         }
         public void Refresh()
         {

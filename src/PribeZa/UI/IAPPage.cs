@@ -53,7 +53,7 @@ namespace PribeZa.UI
         private void OnRateClick()
         {
 
-            AppFacade.Instance.GetManager<SDKManager>("SDKManager").CallSDK(37);
+            AppFacade.Instance.GetManager<SDKManager>("SDKManager").CallSDK((int)SDK_TASK.Rate);
             InitScript.SetFirstShowRate();
             Hide();
         }
