@@ -148,10 +148,10 @@ public class Level : MonoBehaviour, LoopScrollView.UILoopItem,IComparable<Level>
     /// </summary>
     public void Refresh()
     {
-        int level_ = (m_Level % 40);
+        int level_ = (m_Level % BigLevel.LEVEL_COUNT);
         if (level_ == 0 && m_Level != 0)
         {
-            level_ = 40;
+            level_ = BigLevel.LEVEL_COUNT;
         }
         numberText.text = level_.ToString();
         if (!LuaFramework.AppConst.LevelDebugMode)

@@ -80,13 +80,13 @@ namespace PribeZa.UI
                     int level = (int)message.Body;
                     TextAsset ta = Resources.Load<TextAsset>("Levels/" + level);
                     LevelData data = Newtonsoft.Json.JsonConvert.DeserializeObject<LevelData>(ta.text);
-                    int _l = data.level % 40;
-                    if (_l == 0)
+                    int index = data.level % BigLevel.LEVEL_COUNT;
+                    if (index == 0)
                     {
-                        _l = 40;
+                        index = BigLevel.LEVEL_COUNT;
                     }
-                    int _g = (data.level - 1) / 40;
-                    levelInfo = new LevelInfo(data, _l, _g);
+                    int chapter = (data.level - 1) / BigLevel.LEVEL_COUNT;
+                    levelInfo = new LevelInfo(data, index, chapter);
                     level_text.text = levelInfo.data.level.ToString();
                     SetTarget();
                     button_get.gameObject.SetActive(CanShowButtonGet());

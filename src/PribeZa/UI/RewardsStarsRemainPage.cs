@@ -45,8 +45,8 @@ public class RewardsStarsRemainPage : GamePage {
 		GlobalDelegate.OnPageShow (this);
 
 		int level = InitScript.GetCurrentLevel ();
-		int chapter = (level - 1) / 40;
-		int currStar = InitScript.GetStarCountByChapter (chapter, 40);
+		int chapter = (level - 1) / BigLevel.LEVEL_COUNT;
+		int currStar = InitScript.GetStarCountByChapter (chapter, BigLevel.LEVEL_COUNT);
 		starText.text = currStar + "/" + StarsRewardsPage.giftStarsCount3.ToString();
 
 		if (currStar < StarsRewardsPage.giftStarsCount1) {

@@ -108,7 +108,7 @@ namespace PribeZa.UI
 			int starCount = 0;
 			int maxStar = 0;
 			btn_box.interactable = true;
-			int starCountByChapter = InitScript.GetStarCountByChapter(iBigLevel, 40);
+			int starCountByChapter = InitScript.GetStarCountByChapter(iBigLevel, BigLevel.LEVEL_COUNT);
 			if (starCountByChapter < StarsRewardsPage.giftStarsCount1)
 			{
 				starCount = starCountByChapter;
@@ -189,7 +189,7 @@ namespace PribeZa.UI
 			base.Refresh();
 			for (int i = 0; i < levels.Length; i++)
 			{
-				levels[i].level = i+1+ 40 * iBigLevel;
+				levels[i].level = i+1+ BigLevel.LEVEL_COUNT * iBigLevel;
 				levels[i].Refresh();
 			}
 			RefreshTexts();

@@ -167,7 +167,7 @@ namespace PribeZa.UI
 
         void CheckState()
         {
-            int starsCount = InitScript.GetStarCountByChapter(starRewardData.chapter, 40);
+            int starsCount = InitScript.GetStarCountByChapter(starRewardData.chapter, BigLevel.LEVEL_COUNT);
             if (starsCount < giftStarsCount1)
             {
                 activeObj.SetActive(false);
@@ -213,7 +213,7 @@ namespace PribeZa.UI
                 activeObj.SetActive(true);
                 unactiveObj.SetActive(false);
                 btn_close.gameObject.SetActive(false);
-                coins_text.text = 60.ToString();
+                coins_text.text = StarsRewardsPage.giftRewards3.ToString();
             }
             else
             {
