@@ -207,8 +207,8 @@ namespace PribeZa.UI
 
         private void ResetProp()
         {
-            int hammer=PropManager.Instance.GetPropCount(FruitGarden.PropType.HAMMER);
-             if(hammer<=0)
+            int count=PropManager.Instance.GetPropCount(FruitGarden.PropType.HAMMER);
+             if(count<=0)
                 {
                     hammer_add.SetActive(true);
                     this.hammer_text.gameObject.SetActive(false);
@@ -217,10 +217,10 @@ namespace PribeZa.UI
                 {
                     this.hammer_text.gameObject.SetActive(true);
                     hammer_add.SetActive(false);
-                    this.hammer_text.text=hammer.ToString();
+                    this.hammer_text.text=count.ToString();
                 }
-            hammer=PropManager.Instance.GetPropCount(FruitGarden.PropType.CROSS);
-                if(hammer<=0)
+            count=PropManager.Instance.GetPropCount(FruitGarden.PropType.CROSS);
+                if(count<=0)
                 {
                     this.cross_text.gameObject.SetActive(false);
                     cross_add.SetActive(true);
@@ -229,10 +229,10 @@ namespace PribeZa.UI
                 {
                     this.cross_text.gameObject.SetActive(true);
                     cross_add.SetActive(false);
-                    this.cross_text.text=hammer.ToString();
+                    this.cross_text.text=count.ToString();
                 }
-            hammer=PropManager.Instance.GetPropCount(FruitGarden.PropType.COLORFUL);
-                if(hammer<=0)
+            count=PropManager.Instance.GetPropCount(FruitGarden.PropType.COLORFUL);
+                if(count<=0)
                 {
                     this.colorful_text.gameObject.SetActive(false);
                     colorful_add.SetActive(true);
@@ -241,7 +241,7 @@ namespace PribeZa.UI
                 {
                     this.colorful_text.gameObject.SetActive(true);
                     colorful_add.SetActive(false);
-                    this.colorful_text.text=hammer.ToString();
+                    this.colorful_text.text=count.ToString();
                 }
         }
         public override void OnMessage(IMessage message)

@@ -100,11 +100,11 @@ namespace PribeZa.UI
                     }
                     break;
                 case "ON_TASK_REWARD":
-                    var dd = (SDKData)message.Body;
+                    var coinsData = (SDKData)message.Body;
                     rewardRoot.SetActive(false);
                     propRoot.SetActive(false);
                     coinsRoot.SetActive(true);
-                    coins_text.text = dd.intValue.ToString();
+                    coins_text.text = coinsData.intValue.ToString();
                     break;
                 case "GET_REWARD_ITEM":
                     var rewardItemList = (List<RewardItem>)message.Body;
