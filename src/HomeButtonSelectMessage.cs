@@ -15,7 +15,7 @@ public class HomeButtonSelectMessage : MonoBehaviour
 	{
 		this.selecting = false; 
 		this.anim = this.GetComponent<Animation>();
-		this.m_OriginalPosition = (Vector3)this.GetComponent<RectTransform>().anchoredPosition;
+		this.m_OriginalPosition = this.GetComponent<RectTransform>().anchoredPosition;
 		this.m_OriginalScale = this.transform.localScale;
 		this.m_OriginalRotation = this.transform.localRotation;
 		this.nameTrans = this.transform.Find("name");

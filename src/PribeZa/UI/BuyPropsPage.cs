@@ -87,17 +87,17 @@ namespace PribeZa.UI
 
             this.coins_text.text = coins.ToString();
 
-            if ((int)type == (int)FruitGarden.PropType.HAMMER)
+            if (type == FruitGarden.PropType.HAMMER)
             {
                 this.price_text.text = price.ToString();
                 this.hammer.gameObject.SetActive(true);
             }
-            else if ((int)type == (int)FruitGarden.PropType.CROSS)
+            else if (type == FruitGarden.PropType.CROSS)
             {
                 this.price_text.text = price.ToString();
                 this.cross.gameObject.SetActive(true);
             }
-            else if ((int)type == (int)FruitGarden.PropType.COLORFUL)
+            else if (type == FruitGarden.PropType.COLORFUL)
             {
                 this.price_text.text = price.ToString();
                 this.colorful.gameObject.SetActive(true);

@@ -109,7 +109,7 @@ public class OutOfLimitPage : GamePage {
 	void ShowOffer(int taskType, string page) {
 		try
 		{
-			AndroidJavaObject androidCall = (AndroidJavaObject)AppFacade.Instance.GetManager<SDKManager>("SDKManager").AndroidCall;
+			AndroidJavaObject androidCall = AppFacade.Instance.GetManager<SDKManager>("SDKManager").AndroidCall;
 			androidCall.CallStatic("showOffer", taskType, page);
 		}
 		catch(System.Exception)

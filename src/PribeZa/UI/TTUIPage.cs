@@ -143,7 +143,7 @@ namespace PribeZa.UI
 
         public static GameObject Instantiate(GameObject original)
         {
-            return (GameObject)Object.Instantiate(original);
+            return Object.Instantiate(original);
         }
 
         public static void Destroy(Object obj)
