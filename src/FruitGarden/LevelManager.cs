@@ -1388,7 +1388,7 @@ namespace FruitGarden
             m_IsPause = true;
         }
 
-        public void ResatrtGame()
+        public void ResumeGame()
         {
             m_IsPause = false;
         }

@@ -169,7 +169,7 @@ namespace PribeZa.UI
         public override void Hide()
         {
             //继续游戏
-            FruitGarden.LevelManager.Instance.ResatrtGame();
+            FruitGarden.LevelManager.Instance.ResumeGame();
             base.Hide();
         }
     }

@@ -167,7 +167,7 @@ namespace PribeZa.UI
         public override void Hide()
         {
             base.Hide();
-            LevelManager.Instance.ResatrtGame();
+            LevelManager.Instance.ResumeGame();
         }
 
         public override void Refresh()
